@@ -1,0 +1,9 @@
+using Analytics.Events;
+
+namespace Analytics
+{
+    public interface IAnalytics
+    {
+        void HandleEvent(IEvent @event);
+    }
+}

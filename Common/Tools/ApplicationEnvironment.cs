@@ -1,0 +1,8 @@
+namespace Common.Tools
+{
+    public enum ApplicationEnvironment
+    {
+        Production,
+        Staging
+    }
+}

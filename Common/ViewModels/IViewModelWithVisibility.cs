@@ -1,0 +1,7 @@
+namespace Common.ViewModels
+{
+    public interface IViewModelWithVisibility
+    {
+        bool IsVisible { get; set; }
+    }
+}
