@@ -8,7 +8,7 @@ using System.Net.Http;
 
 namespace Analytics.RealtimeDiagnostics
 {
-    class RealtimeDiagnosticsSender : IAnalyticsSender
+    public class RealtimeDiagnosticsSender : IAnalyticsSender
     {
         private readonly Uri _stagingApiEndpoit = new Uri("http://staging-analytics.example/api/v1.0/diagnostics/");
         private readonly Uri _productionApiEndpoit = new Uri("https://analytics.example/api/v1.0/diagnostics/");

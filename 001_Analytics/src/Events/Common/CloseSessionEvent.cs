@@ -1,0 +1,6 @@
+namespace Analytics.Events.Common
+{
+    public class CloseSessionEvent : IEvent
+    {
+    }
+}

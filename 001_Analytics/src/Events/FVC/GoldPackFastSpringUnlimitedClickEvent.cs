@@ -1,0 +1,10 @@
+namespace Analytics.Events.FVC
+{
+    public class GoldPackFastSpringUnlimitedClickEvent : GoogleAnalyticsEvent
+    {
+        public GoldPackFastSpringUnlimitedClickEvent(bool isPurchaseFromCustomWatermark)
+            : base("Gold Pack", "FastSpring Unlimited click", isPurchaseFromCustomWatermark ? "From custom watermark" : null)
+        {
+        }
+    }
+}

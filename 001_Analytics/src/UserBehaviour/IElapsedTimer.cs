@@ -1,0 +1,9 @@
+namespace Analytics.UserBehaviour
+{
+    public interface IElapsedTimer
+    {
+        void StartNew();
+
+        long GetElapsedMillis();
+    }
+}
