@@ -1,7 +1,8 @@
 using System;
 using System.Collections.Generic;
 using System.Linq;
-using Dravoto.CustomControls.Commands;
+using Common.Commands;
+using Common.ViewModels;
 using Monetization.Model;
 using Monetization.Services.DesignProviders;
 using Monetization.Services.TextProviders.PackForms;

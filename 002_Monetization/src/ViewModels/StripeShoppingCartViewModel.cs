@@ -8,18 +8,15 @@ using Analytics;
 using Analytics.Events.FVC;
 using Analytics.Events.FVC.SplitTests.RemoveLogoAndSpeedUpEvents;
 using Common.Commands;
-using Common.Navigation.Properties;
 using Common.Services;
 using Common.Tools;
 using Common.Tools.Utils;
 using Common.ViewModels;
-using Monetization.ConfigurationSettings;
 using Monetization.Model;
 using Monetization.Packs;
 using Monetization.Payments;
 using Monetization.Payments.Stripe;
 using Monetization.Services.TextProviders.Stripe;
-using Monetization.Visitors;
 
 namespace Monetization.ViewModels
 {

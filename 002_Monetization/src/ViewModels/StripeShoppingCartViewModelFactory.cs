@@ -1,12 +1,9 @@
-using Common.Ad;
 using Common.Services;
 using Common.Tools.Utils;
 using Analytics;
 using Analytics.Events.FVC.SplitTests.RemoveLogoAndSpeedUpEvents;
-using Monetization.ConfigurationSettings;
 using Monetization.Model;
 using Monetization.Payments;
-using Monetization.Payments.PayPal;
 using Monetization.Payments.Stripe;
 using Monetization.Services.TextProviders.Stripe;
 

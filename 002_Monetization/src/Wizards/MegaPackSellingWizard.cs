@@ -2,9 +2,9 @@ namespace Monetization.Wizards
 {
     using System;
     using Analytics;
+    using Analytics.Events;
     using Analytics.Events.FVC;
     using Analytics.Events.FVC.SplitTests;
-    using Common.Experiments.Tools;
     using Common.Models;
     using Common.Services;
     using Common.Tools;
@@ -14,7 +14,6 @@ namespace Monetization.Wizards
     using Monetization.ResultHandlers;
     using Monetization.Services;
     using Monetization.Services.AnalyticsSenders;
-    using Monetization.Services.Notifying;
     using Monetization.Services.ReactivateKey;
     using SplitTesting;
     using SplitTesting.Tests;

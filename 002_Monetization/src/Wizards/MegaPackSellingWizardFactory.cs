@@ -1,7 +1,6 @@
 namespace Monetization.Wizards
 {
     using Analytics;
-    using Common.Experiments.Tools;
     using Common.DravotoDialogs;
     using Common.Models;
     using Common.Services;

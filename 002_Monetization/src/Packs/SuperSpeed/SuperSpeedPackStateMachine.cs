@@ -295,7 +295,7 @@ namespace Monetization.Packs.SuperSpeed
                 // A new wrapper on each call is enough, because Stateless matches OnEntryFrom on
                 // the wrapped trigger value, not on the wrapper instance.
                 var wrapTriggerWithParameters = WrapTriggerWithParameters(trigger);
-                _stateMachine.Fire(wrapTriggerWithParameters, parameters);
+                _stateMachine.Fire<object>(wrapTriggerWithParameters, parameters);
             }
             catch (InvalidOperationException e)
             {

@@ -1,6 +1,7 @@
 using System;
 using System.Linq;
 using Analytics;
+using Analytics.Events;
 using Analytics.Events.FVC;
 using Analytics.Events.ShoppingCartEvents;
 using Common.Features;

@@ -1,6 +1,7 @@
 using System;
 using System.Linq;
 using Analytics;
+using Analytics.Events;
 using Analytics.Events.FVC;
 using Analytics.Events.ShoppingCartEvents;
 using Common.Features;
@@ -157,10 +158,10 @@ namespace Monetization.Wizards.RemoveBranding
             // own session id.
             if (SplitTests.WasAdded<PayPalOnlyUnlimitedSplitTest>()
                 && SplitTests.GetSplitTestGroupFor<PayPalOnlyUnlimitedSplitTest>() == PayPalOnlyUnlimitedSplitTest.Groups.Enabled
-                && paymentInfo.Offer.Type != OfferType.Lifetime)
+                && paymentInfo.Offer.Type != OfferType.LifeTime)
             {
                 var lifeTimeOffer = PackSaleUiService.ContainerViewModel.OfferViewModel.Offers
-                    .FirstOrDefault(o => o.Type == OfferType.Lifetime);
+                    .FirstOrDefault(o => o.Type == OfferType.LifeTime);
 
                 paymentInfo = new PaymentInfo(Guid.NewGuid(), lifeTimeOffer);
             }
@@ -187,10 +188,10 @@ namespace Monetization.Wizards.RemoveBranding
 	        // the chosen one's session id has been reported above.
 	        if (SplitTests.WasAdded<PayPalOnlyUnlimitedSplitTest>()
                 && SplitTests.GetSplitTestGroupFor<PayPalOnlyUnlimitedSplitTest>() == PayPalOnlyUnlimitedSplitTest.Groups.Enabled
-                && paymentInfo.Offer.Type != OfferType.Lifetime)
+                && paymentInfo.Offer.Type != OfferType.LifeTime)
 	        {
                 var lifeTimeOffer = PackSaleUiService.ContainerViewModel.OfferViewModel.Offers
-                    .FirstOrDefault(o => o.Type == OfferType.Lifetime);
+                    .FirstOrDefault(o => o.Type == OfferType.LifeTime);
                 var lifeTimeOfferPaymentInfo = new PaymentInfo(Guid.NewGuid(), lifeTimeOffer);
 
                 _stripeShoppingCartViewModel = _stripeShoppingCartViewModelFactory.CreateViewModel(paymentInfo, lifeTimeOfferPaymentInfo);
@@ -394,7 +395,7 @@ namespace Monetization.Wizards.RemoveBranding
 				{
 					_analytics.HandleEvent(new RemoveBrandingPayPalOneYearClickEvent(offerAcceptedEventArgs.Offer.Price));
 				}
-				else if (offerAcceptedEventArgs.Offer.Type == OfferType.Lifetime)
+				else if (offerAcceptedEventArgs.Offer.Type == OfferType.LifeTime)
 				{
 					_analytics.HandleEvent(new RemoveBrandingPayPalUnlimitedClickEvent(offerAcceptedEventArgs.Offer.Price));
 				}
@@ -409,7 +410,7 @@ namespace Monetization.Wizards.RemoveBranding
 		    // generic click event below from being sent a second time.
 		    if (SplitTests.WasAdded<PayPalOnlyUnlimitedSplitTest>()
 		        && SplitTests.GetSplitTestGroupFor<PayPalOnlyUnlimitedSplitTest>() == PayPalOnlyUnlimitedSplitTest.Groups.Enabled
-		        && offerAcceptedEventArgs.Offer.Type != OfferType.Lifetime)
+		        && offerAcceptedEventArgs.Offer.Type != OfferType.LifeTime)
 		    {
                 ClickPaymentButtonEvent payButtonEvent = null;
                 if (State == RemoveBrandingPackSellingState.OpenPayPalShoppingCartFromDiscount)

@@ -1,0 +1,10 @@
+namespace Analytics.Events.FVC
+{
+    public class GiraffeRemoveBrandingPayPalClickEvent : GoogleAnalyticsEvent
+    {
+        public GiraffeRemoveBrandingPayPalClickEvent()
+            : base("Giraffe Remove Branding", "PayPal click")
+        {
+        }
+    }
+}

@@ -1,0 +1,10 @@
+namespace Analytics.Events.FVC
+{
+    public class ShowInsertKeyWindowEvent : GoogleAnalyticsEvent
+    {
+        public ShowInsertKeyWindowEvent()
+            : base("Insert key window", "Show")
+        {
+        }
+    }
+}

@@ -1,0 +1,10 @@
+namespace Analytics.Events.FVC
+{
+    public class ShowPackOfferEvent : GoogleAnalyticsEvent
+    {
+        public ShowPackOfferEvent(string packName)
+            : base("Pack offer", "Show", packName)
+        {
+        }
+    }
+}

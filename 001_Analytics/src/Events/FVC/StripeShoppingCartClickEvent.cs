@@ -1,0 +1,10 @@
+namespace Analytics.Events.FVC
+{
+    public class StripeShoppingCartClickEvent : GoogleAnalyticsEvent
+    {
+        public StripeShoppingCartClickEvent(string product)
+            : base("Stripe Shopping Cart", "Pay click", product)
+        {
+        }
+    }
+}

@@ -1,0 +1,8 @@
+namespace Monetization.Model
+{
+    public enum OfferPricesViewType
+    {
+        Prices,
+        Percents
+    }
+}

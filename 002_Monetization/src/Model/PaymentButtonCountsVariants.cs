@@ -1,0 +1,8 @@
+namespace Monetization.Model
+{
+    public enum PaymentButtonCountsVariants
+    {
+        OneButton,
+        TwoButtons
+    }
+}

@@ -1,0 +1,9 @@
+namespace Monetization.Payments
+{
+    public enum Currency
+    {
+        USD,
+        EUR,
+        GBP
+    }
+}

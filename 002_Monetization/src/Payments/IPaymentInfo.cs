@@ -1,0 +1,10 @@
+using System;
+
+namespace Monetization.Payments
+{
+    public interface IPaymentInfo
+    {
+        Guid PaymentSessionId { get; }
+        IOffer Offer { get; }
+    }
+}

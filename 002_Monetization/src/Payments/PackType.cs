@@ -1,0 +1,16 @@
+namespace Monetization.Payments
+{
+    public enum PackType
+    {
+        Gold,
+        GoldPack,
+        MegaPack,
+        MegaPackTrial,
+        SingleFormat,
+        MultiFormat,
+        RemoveBrandingPack,
+        SuperSale,
+        SuperSpeed,
+        Unlimited
+    }
+}

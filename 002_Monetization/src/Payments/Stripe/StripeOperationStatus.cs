@@ -1,0 +1,12 @@
+namespace Monetization.Payments.Stripe
+{
+    public enum StripeOperationStatus
+    {
+        Succeed,
+        CardError,
+        InvalidCardNumber,
+        InvalidCardExpirationMonth,
+        InvalidCardExpirationYear,
+        InvalidCardCVC
+    }
+}

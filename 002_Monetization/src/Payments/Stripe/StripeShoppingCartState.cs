@@ -1,0 +1,10 @@
+namespace Monetization.Payments.Stripe
+{
+    public enum StripeShoppingCartState
+    {
+        Enter,
+        Loading,
+        Success,
+        Fail
+    }
+}

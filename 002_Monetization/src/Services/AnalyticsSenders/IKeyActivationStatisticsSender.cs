@@ -1,0 +1,7 @@
+namespace Monetization.Services.AnalyticsSenders
+{
+    public interface IKeyActivationStatisticsSender
+    {
+        void SendKeyActivation(string key);
+    }
+}

@@ -1,0 +1,9 @@
+using Monetization.ViewModels;
+
+namespace Monetization.Services
+{
+    public interface IPackSaleUiServiceSpy
+    {
+        IPackStateViewModel ContainerViewModel { get; }
+    }
+}

@@ -1,0 +1,7 @@
+namespace Monetization.Services.TextProviders
+{
+    public enum AlreadyHaveKeyTextProviderType
+    {
+        SuperSpeed
+    }
+}

@@ -1,0 +1,11 @@
+namespace SplitTesting.Tests
+{
+    public class PayPalOnlyUnlimitedSplitTest
+    {
+        public static class Groups
+        {
+            public static readonly SplitTestGroup Disabled = new SplitTestGroup("Disabled");
+            public static readonly SplitTestGroup Enabled = new SplitTestGroup("Enabled");
+        }
+    }
+}

@@ -1,0 +1,8 @@
+using Common.ViewModels;
+
+namespace Monetization.ViewModels
+{
+    public interface IDiscountOfferViewModel : IViewModelWithVisibility
+    {
+    }
+}

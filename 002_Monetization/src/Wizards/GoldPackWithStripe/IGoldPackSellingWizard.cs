@@ -1,0 +1,11 @@
+using System;
+
+namespace Monetization.Wizards.GoldPackWithStripe
+{
+    public interface IGoldPackSellingWizard
+    {
+        event Action Completed;
+
+        void Start();
+    }
+}

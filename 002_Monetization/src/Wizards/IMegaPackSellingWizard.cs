@@ -1,0 +1,11 @@
+using System;
+
+namespace Monetization.Wizards
+{
+    public interface IMegaPackSellingWizard
+    {
+        event Action Completed;
+
+        void Start();
+    }
+}

@@ -1,0 +1,7 @@
+namespace Monetization.Wizards
+{
+    public interface IMegaPackSellingWizardFactory
+    {
+        IMegaPackSellingWizard CreateInstance(MegaPackPurchaseFormSource purchaseFormSource);
+    }
+}

@@ -1,0 +1,9 @@
+namespace Monetization.Wizards.SuperSpeed
+{
+    public interface ISuperSpeedPackSellingWizardFactory
+    {
+        ISuperSpeedPackSellingWizard CreateInstance();
+
+        IOneClickToCheckoutSellingWizard CreateOneClickToCheckoutInstance();
+    }
+}
