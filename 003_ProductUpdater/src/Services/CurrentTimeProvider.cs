@@ -1,0 +1,9 @@
+using System;
+
+namespace ProductUpdater.Services
+{
+    public class CurrentTimeProvider : ICurrentTimeProvider
+    {
+        public DateTime Now => DateTime.Now;
+    }
+}

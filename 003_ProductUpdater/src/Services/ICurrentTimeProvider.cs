@@ -1,0 +1,9 @@
+using System;
+
+namespace ProductUpdater.Services
+{
+    public interface ICurrentTimeProvider
+    {
+        DateTime Now { get; }
+    }
+}

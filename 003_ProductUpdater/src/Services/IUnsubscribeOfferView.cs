@@ -1,0 +1,7 @@
+namespace ProductUpdater.Services
+{
+    public interface IUnsubscribeOfferView
+    {
+        void Show();
+    }
+}

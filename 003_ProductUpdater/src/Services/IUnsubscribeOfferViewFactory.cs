@@ -1,0 +1,9 @@
+using ProductUpdater.ViewModels;
+
+namespace ProductUpdater.Services
+{
+    public interface IUnsubscribeOfferViewFactory
+    {
+        IUnsubscribeOfferView Create(UnsubscribeOfferViewModel viewModel);
+    }
+}

@@ -1,0 +1,12 @@
+using ProductUpdater.ViewModels;
+
+namespace ProductUpdater.Services
+{
+    public class UnsubscribeOfferViewFactory : IUnsubscribeOfferViewFactory
+    {
+        public IUnsubscribeOfferView Create(UnsubscribeOfferViewModel viewModel)
+        {
+            return new UnsubscribeOfferView { DataContext = viewModel };
+        }
+    }
+}

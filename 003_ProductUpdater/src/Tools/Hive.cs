@@ -1,0 +1,8 @@
+namespace ProductUpdater.Tools
+{
+    public enum Hive
+    {
+        HKCU,
+        HKLM
+    }
+}

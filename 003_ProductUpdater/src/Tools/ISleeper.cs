@@ -1,0 +1,9 @@
+using System;
+
+namespace ProductUpdater.Tools
+{
+    public interface ISleeper
+    {
+        void Sleep(TimeSpan time);
+    }
+}

@@ -1,0 +1,12 @@
+using ProductUpdater.Services;
+
+namespace ProductUpdater
+{
+    public partial class UnsubscribeOfferView : IUnsubscribeOfferView
+    {
+        public UnsubscribeOfferView()
+        {
+            InitializeComponent();
+        }
+    }
+}
