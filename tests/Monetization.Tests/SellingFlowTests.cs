@@ -100,6 +100,22 @@ namespace Monetization.Tests
             Assert.Equal(SuperSpeedPackSellingState.EnterKey, wizard.State);
         }
 
+        [Fact]
+        public void SuperSpeed_DiscountCardOfBoughtProduct_NamesDiscountAndClosesToDiscountKeyEntry()
+        {
+            _h.DiscountApplies = true;
+            var wizard = (SuperSpeedPackSellingWizard)SuperSpeed().CreateInstance();
+            wizard.Start();
+            Close();
+            _h.Panel<DiscountOfferViewModel>().PayWithCardCommand.Execute(null);
+            Properties.Settings.Default.Offers.Add(Products.SuperSpeed.ToString());
+            try { ((StripeShoppingCartViewModel)_h.Cart).PayWithStripeCommand.Execute(null); }
+            finally { Properties.Settings.Default.Offers.Remove(Products.SuperSpeed.ToString()); }
+
+            Assert.Equal("Giraffe Super Speed", _h.Events.OfType<Analytics.Events.ShoppingCartEvents.PayButtonClick>().Single().Category);
+            Assert.Equal(SuperSpeedPackSellingState.EnterKeyFromDiscount, wizard.State);
+        }
+
         [Theory]
         [InlineData(true, "inapp")]
         [InlineData(false, "fastspring")]

@@ -140,7 +140,10 @@ namespace Monetization.Packs.SuperSpeed
                 .Permit(SuperSpeedPackStateMachineTrigger.PayPalTabOpened,
                     SuperSpeedPackSellingState.OpenPayPalTabFromDiscount)
                 .OnEntryFrom(WrapTriggerWithParameters(SuperSpeedPackStateMachineTrigger.OfferStripeButtonClicked),
-                    OnPayWithCardClicked);
+                    OnPayWithCardClicked)
+                .OnEntryFrom(
+                    WrapTriggerWithParameters(SuperSpeedPackStateMachineTrigger.PaymentProcessSuccessful),
+                    OnStripeShoppingCartPaymentProcessSuccessful);
 
             _stateMachine.Configure(SuperSpeedPackSellingState.PaymentProcessingFromDiscount)
                 .Permit(SuperSpeedPackStateMachineTrigger.CardPreCheckFail,
@@ -149,7 +152,7 @@ namespace Monetization.Packs.SuperSpeed
                     SuperSpeedPackSellingState.StripeShoppingCartFromDiscount)
                 .Permit(SuperSpeedPackStateMachineTrigger.PaymentProcessFail,
                     SuperSpeedPackSellingState.StripeShoppingCartFromDiscount)
-                .Permit(SuperSpeedPackStateMachineTrigger.CloseClicked, SuperSpeedPackSellingState.EnterKey)
+                .Permit(SuperSpeedPackStateMachineTrigger.CloseClicked, SuperSpeedPackSellingState.EnterKeyFromDiscount)
                 .OnEntryFrom(WrapTriggerWithParameters(SuperSpeedPackStateMachineTrigger.PayClicked),
                     OnStripeShoppingCartPayButtonClicked);
 

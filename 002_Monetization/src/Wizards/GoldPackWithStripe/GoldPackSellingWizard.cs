@@ -571,7 +571,7 @@ namespace Monetization.Wizards.GoldPackWithStripe
 
 		private void StripeShoppingCartPayButtonClicked(object sender, PayButtonClickedEventArgs e)
 		{
-			PayButtonClick eventToBeSent = State == GoldPackSellingState.StripeShoppingCartFromDiscount
+			PayButtonClick eventToBeSent = State == GoldPackSellingState.PaymentProcessingFromDiscount
 				? new PayButtonClick("Giraffe Gold Pack", "Stripe", e.PaymentInfo.Offer.Type.ToString())
 				: new PayButtonClick("Gold Pack", "Stripe", e.PaymentInfo.Offer.Type.ToString());
 			_analytics.HandleEvent(eventToBeSent);

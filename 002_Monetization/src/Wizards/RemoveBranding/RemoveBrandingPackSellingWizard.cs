@@ -465,7 +465,7 @@ namespace Monetization.Wizards.RemoveBranding
 	    {
 	        // The discount name is chosen from State when the state machine raises this event, so
 	        // it depends on the state machine's current state at that moment.
-	        var payButtonClickEvent = State == RemoveBrandingPackSellingState.StripeShoppingCartFromDiscount
+	        var payButtonClickEvent = State == RemoveBrandingPackSellingState.PaymentProcessingFromDiscount
 	            ? new PayButtonClick("Giraffe Remove Branding", "Stripe", e.PaymentInfo.Offer.Type.ToString())
 	            : new PayButtonClick("Remove Branding", "Stripe", e.PaymentInfo.Offer.Type.ToString());
 

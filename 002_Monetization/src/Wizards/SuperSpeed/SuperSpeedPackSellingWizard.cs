@@ -445,7 +445,7 @@ namespace Monetization.Wizards.SuperSpeed
         {
             // Same naming rule as the pay-with-card click, decided by the state at the time of the
             // pay click.
-            PayButtonClick ev = State == SuperSpeedPackSellingState.StripeShoppingCartFromDiscount
+            PayButtonClick ev = State == SuperSpeedPackSellingState.PaymentProcessingFromDiscount
                 ? new PayButtonClick("Giraffe Super Speed", "Stripe", e.PaymentInfo.Offer.Type.ToString())
                 : new PayButtonClick("Super Speed", "Stripe", e.PaymentInfo.Offer.Type.ToString());
 
