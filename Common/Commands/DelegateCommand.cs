@@ -4,7 +4,8 @@ using System.Windows.Input;
 namespace Common.Commands
 {
     /// <summary>
-    /// An ICommand over an action and an optional can-execute check.
+    /// An ICommand over an action and an optional can-execute check; Execute runs the action only
+    /// while the check holds.
     /// </summary>
     public class DelegateCommand : ICommand
     {
@@ -26,7 +27,8 @@ namespace Common.Commands
 
         public void Execute(object parameter)
         {
-            _execute();
+            if (CanExecute(parameter))
+                _execute();
         }
 
         public void RaiseCanExecuteChanged()

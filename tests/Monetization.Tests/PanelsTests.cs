@@ -32,6 +32,10 @@ namespace Monetization.Tests
             vm.Key = "AB 12 CD";
             Assert.Equal("AB12CD", vm.Key);
             Assert.False(vm.AcceptCommand.CanExecute(null));
+            var raised = new List<string>();
+            vm.OnAcceptButtonClicked += k => raised.Add(k);
+            vm.AcceptCommand.Execute(null);
+            Assert.Empty(raised);
             var changed = 0;
             vm.AcceptCommand.CanExecuteChanged += (s, e) => changed++;
 
@@ -39,8 +43,6 @@ namespace Monetization.Tests
 
             Assert.Equal("thanks 1", vm.Text + " " + changed);
             Assert.True(vm.IsCheckmarkVisible && !vm.IsCrossVisible && vm.AcceptCommand.CanExecute(null) && vm.EnterKeyCommand.CanExecute(null));
-            var raised = new List<string>();
-            vm.OnAcceptButtonClicked += k => raised.Add(k);
             vm.OnEnterKeyButtonClicked += (s, e) => raised.Add("enter");
             vm.OnGetKeyLinkClicked += (s, e) => raised.Add("get");
             vm.OnReactivateKeyClicked += (s, e) => raised.Add("re");

@@ -37,7 +37,7 @@ namespace Monetization.Tests
         public readonly List<object> Shown = new List<object>();
         public readonly Dictionary<string, string> Parameters = new Dictionary<string, string>();
         public readonly PaySystem PayPal, FastSpring, InApp;
-        public bool Compatible, DiscountApplies;
+        public bool Compatible, DiscountApplies, BlackListed;
         public bool IsInstalled { get; set; }
         public Action<object> OnShowDialog = vm => { };
         public IStripeShoppingCartViewModel Cart;
@@ -88,7 +88,7 @@ namespace Monetization.Tests
         public KeyValidationResult CheckKey(string key, bool speedUpOnlyPack = false)
         {
             Log.Add("check " + key + " " + speedUpOnlyPack + " disabled=" + Shown.OfType<IEnterKeyViewModel>().Concat(Shown.OfType<PackStateViewModel>().Select(c => c.EnterKeyViewModel)).Last().IsEnterKeyFieldDisabled);
-            return new KeyValidationResult(false, false, key, false, false, false);
+            return new KeyValidationResult(false, false, key, BlackListed, false, false);
         }
 
         public ILicense GetLicense() => this;

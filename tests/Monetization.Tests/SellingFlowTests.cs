@@ -36,11 +36,12 @@ namespace Monetization.Tests
         private MegaPackSellingWizardFactory Mega() => new MegaPackSellingWizardFactory(_h, _h, _h, new Texts(), _h, _h, _h, _h, _h,
             _h.PayPal, _h.FastSpring, _h.InApp, _h, _h, _h, _h, _h, _h);
 
-        private PackSaleUiService Ui()
+        private PackSaleUiService Ui(bool isReferralSystemEnabled = false)
         {
             var forms = new SuperSpeedPackFormsTextProvider();
             var discount = new DiscountOfferViewModelFactory(FlowHost.O(OfferType.Discount, 5), new GiraffeOfferTextProvider("sale", 50, 5, "$"), forms);
-            return new PackSaleUiService(new PackViewModelsFactory(new Texts(), forms, new SuperSpeedPackFeaturesTextProvider(), _h, discount, _h.Offers), _h, _h);
+            return new PackSaleUiService(new PackViewModelsFactory(new Texts(), forms, new SuperSpeedPackFeaturesTextProvider(), _h, discount, _h.Offers,
+                isReferralSystemEnabled: isReferralSystemEnabled), _h, _h);
         }
 
         private PackStateViewModel Window => _h.Shown.OfType<PackStateViewModel>().Single();
@@ -174,7 +175,8 @@ namespace Monetization.Tests
         [Fact]
         public void GoldPack_PayPalThenReferralThenCloseCompletesAndDropsSource()
         {
-            var wizard = new GoldPackSellingWizard(_h, _h, new GoldPackStateMachine(_h), Ui(), _h, _h, _h.PayPal, _h, _h, _h,
+            _h.BlackListed = true;
+            var wizard = new GoldPackSellingWizard(_h, _h, new GoldPackStateMachine(_h), Ui(isReferralSystemEnabled: true), _h, _h, _h.PayPal, _h, _h, _h,
                 GoldPackPurchaseFormSource.FromAds, _h, _h, _h, _h, _h);
             string sourceAtCompletion = null;
             wizard.Completed += () => sourceAtCompletion = _h.Parameters["fvc_gold_pack_from"];
@@ -184,6 +186,7 @@ namespace Monetization.Tests
             _h.Panel<OfferViewModel>().PayPalCommand.Execute(null);
             var key = _h.Panel<EnterKeyViewModel>();
             key.Key = "BAD";
+            Assert.True(key.GetFreeKeyVisibility);
             key.GetFreeKeyCommand.Execute(null);
 
             Assert.Equal(new[] { "paypal pays Year 10", "selected paypal", "check BAD True disabled=True", "reactivate sees BAD", "referral" }, _h.Log.Skip(2));

@@ -58,11 +58,11 @@ namespace Monetization.Packs
             // The wizard fires UrlOpened once the checkout has been started.
             _stateMachine.Configure(MegaPackSellingState.OpenPayPalUrl)
                 .Permit(MegaPackStateMachineTrigger.UrlOpened, MegaPackSellingState.EnterKey)
-                .OnEntryFrom(Wrap(MegaPackStateMachineTrigger.OfferPayPalButtonClicked), OnUrlPayPalOpening);
+                .OnEntryFrom(WrapTriggerWithParameters(MegaPackStateMachineTrigger.OfferPayPalButtonClicked), OnUrlPayPalOpening);
 
             _stateMachine.Configure(MegaPackSellingState.OpenFastSpringUrl)
                 .Permit(MegaPackStateMachineTrigger.UrlOpened, MegaPackSellingState.EnterKey)
-                .OnEntryFrom(Wrap(MegaPackStateMachineTrigger.OfferFastSpringButtonClicked), OnUrlFastspringOpening);
+                .OnEntryFrom(WrapTriggerWithParameters(MegaPackStateMachineTrigger.OfferFastSpringButtonClicked), OnUrlFastspringOpening);
 
             _stateMachine.Configure(MegaPackSellingState.EnterKey)
                 .Permit(MegaPackStateMachineTrigger.CloseClicked, MegaPackSellingState.Completed)
@@ -76,17 +76,17 @@ namespace Monetization.Packs
                 .Permit(MegaPackStateMachineTrigger.CloseClicked, MegaPackSellingState.Completed)
                 .Permit(MegaPackStateMachineTrigger.EnterKeyAccept, MegaPackSellingState.EnterKeyAccept)
                 .Permit(MegaPackStateMachineTrigger.EnterKeyGetKey, MegaPackSellingState.Offer)
-                .OnEntryFrom(Wrap(MegaPackStateMachineTrigger.EnterKeyTyping), OnEnterKeyTyping);
+                .OnEntryFrom(WrapTriggerWithParameters(MegaPackStateMachineTrigger.EnterKeyTyping), OnEnterKeyTyping);
 
             _stateMachine.Configure(MegaPackSellingState.EnterKeyAccept)
                 .Permit(MegaPackStateMachineTrigger.CloseClicked, MegaPackSellingState.Completed)
                 .Permit(MegaPackStateMachineTrigger.SuccessDialogShow, MegaPackSellingState.SuccessDialog)
-                .OnEntryFrom(Wrap(MegaPackStateMachineTrigger.EnterKeyAccept), OnEnterKeyAccept);
+                .OnEntryFrom(WrapTriggerWithParameters(MegaPackStateMachineTrigger.EnterKeyAccept), OnEnterKeyAccept);
 
             // Closing the installed-key screen returns to Initial without Completed.
             _stateMachine.Configure(MegaPackSellingState.EnterKeyInstalled)
                 .Permit(MegaPackStateMachineTrigger.CloseClicked, MegaPackSellingState.Initial)
-                .OnEntryFrom(Wrap(MegaPackStateMachineTrigger.EnterKeyInstalledShow), OnEnterKeyInstalledShow);
+                .OnEntryFrom(WrapTriggerWithParameters(MegaPackStateMachineTrigger.EnterKeyInstalledShow), OnEnterKeyInstalledShow);
 
             _stateMachine.Configure(MegaPackSellingState.SuccessDialog)
                 .Permit(MegaPackStateMachineTrigger.CloseClicked, MegaPackSellingState.Completed)
@@ -109,7 +109,7 @@ namespace Monetization.Packs
             try
             {
                 _triggersStack.Push(trigger);
-                _stateMachine.Fire<object>(Wrap(trigger), parameters);
+                _stateMachine.Fire<object>(WrapTriggerWithParameters(trigger), parameters);
             }
             catch (InvalidOperationException e)
             {
@@ -123,7 +123,7 @@ namespace Monetization.Packs
         }
 
         private StateMachine<MegaPackSellingState, MegaPackStateMachineTrigger>.TriggerWithParameters<object>
-            Wrap(MegaPackStateMachineTrigger trigger)
+            WrapTriggerWithParameters(MegaPackStateMachineTrigger trigger)
         {
             return new StateMachine<MegaPackSellingState, MegaPackStateMachineTrigger>.TriggerWithParameters<object>(trigger);
         }

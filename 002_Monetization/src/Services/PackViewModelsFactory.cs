@@ -19,10 +19,11 @@ namespace Monetization.Services
         private readonly IOfferDesignProvider _offerDesignProvider;
         private readonly DiscountOfferViewModelFactory _discountOfferViewModelFactory;
         private readonly IEnumerable<IOffer> _offers;
+        private readonly bool _isReferralSystemEnabled;
 
         /// <summary>
         /// The panels made here have no save-folder form and no what's-new button, so the two
-        /// flags change nothing.
+        /// flags change nothing. The referral flag shows the key panel's get-free-key link.
         /// </summary>
         public PackViewModelsFactory(
             IKeyValidationTextProvider keyValidationTextProvider,
@@ -32,7 +33,8 @@ namespace Monetization.Services
             DiscountOfferViewModelFactory discountOfferViewModelFactory,
             IEnumerable<IOffer> offers,
             bool isSaveFolderFormFeatureOn = true,
-            bool needWhatsNewButton = true)
+            bool needWhatsNewButton = true,
+            bool isReferralSystemEnabled = false)
         {
             _keyValidationTextProvider = keyValidationTextProvider;
             _formsTextProvider = formsTextProvider;
@@ -40,6 +42,7 @@ namespace Monetization.Services
             _offerDesignProvider = offerDesignProvider;
             _discountOfferViewModelFactory = discountOfferViewModelFactory;
             _offers = offers;
+            _isReferralSystemEnabled = isReferralSystemEnabled;
         }
 
         public PackStateViewModel CreatePackStateViewModel()
@@ -59,7 +62,7 @@ namespace Monetization.Services
 
         public EnterKeyViewModel CreateEnterKeyViewModel()
         {
-            return new EnterKeyViewModel(_keyValidationTextProvider);
+            return new EnterKeyViewModel(_keyValidationTextProvider, _isReferralSystemEnabled);
         }
     }
 }

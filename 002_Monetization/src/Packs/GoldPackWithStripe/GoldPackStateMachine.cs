@@ -3,9 +3,8 @@ using System.Collections.Concurrent;
 using System.Text;
 using Common.Tools;
 using Monetization.Payments;
+using Monetization.Wizards.GoldPackWithStripe;
 using Stateless;
-using S = Monetization.Wizards.GoldPackWithStripe.GoldPackSellingState;
-using T = Monetization.Wizards.GoldPackWithStripe.GoldPackStateMachineTrigger;
 
 namespace Monetization.Packs.GoldPackWithStripe
 {
@@ -18,9 +17,9 @@ namespace Monetization.Packs.GoldPackWithStripe
     {
         private readonly IExecutor _wrapper;
 
-        private readonly StateMachine<S, T> _stateMachine;
+        private readonly StateMachine<GoldPackSellingState, GoldPackStateMachineTrigger> _stateMachine;
 
-        private readonly ConcurrentStack<T> _triggersStack = new ConcurrentStack<T>();
+        private readonly ConcurrentStack<GoldPackStateMachineTrigger> _triggersStack = new ConcurrentStack<GoldPackStateMachineTrigger>();
 
         public event EventHandler<OfferAcceptedEventArgs> StripeShoppingCartOpening;
         public event EventHandler<OfferAcceptedEventArgs> PayPalShoppingCartOpening;
@@ -38,141 +37,141 @@ namespace Monetization.Packs.GoldPackWithStripe
         public event EventHandler<KeyChangedEventArgs> ReferalUrlOpening;
         public event Action Completed;
 
-        public S CurrentState { get; private set; }
+        public GoldPackSellingState CurrentState { get; private set; }
 
-        public GoldPackStateMachine(IExecutor wrapper, S initial = S.Initial)
+        public GoldPackStateMachine(IExecutor wrapper, GoldPackSellingState initial = GoldPackSellingState.Initial)
         {
             _wrapper = wrapper;
             CurrentState = initial;
 
-            _stateMachine = new StateMachine<S, T>(() => CurrentState, s => CurrentState = s);
+            _stateMachine = new StateMachine<GoldPackSellingState, GoldPackStateMachineTrigger>(() => CurrentState, s => CurrentState = s);
 
-            _stateMachine.Configure(S.Initial)
-                .Permit(T.OfferShow, S.Offer)
-                .Permit(T.EnterKeyInstalledShow, S.EnterKeyInstalled);
+            _stateMachine.Configure(GoldPackSellingState.Initial)
+                .Permit(GoldPackStateMachineTrigger.OfferShow, GoldPackSellingState.Offer)
+                .Permit(GoldPackStateMachineTrigger.EnterKeyInstalledShow, GoldPackSellingState.EnterKeyInstalled);
 
-            _stateMachine.Configure(S.Offer)
-                .Permit(T.OfferPayPalButtonClicked, S.OpenPayPalShoppingCart)
-                .Permit(T.OfferStripeButtonClicked, S.StripeShoppingCart)
-                .Permit(T.OfferAlreadyHaveKeyClicked, S.EnterKey)
-                .Permit(T.CloseClicked, S.DiscountOffer)
+            _stateMachine.Configure(GoldPackSellingState.Offer)
+                .Permit(GoldPackStateMachineTrigger.OfferPayPalButtonClicked, GoldPackSellingState.OpenPayPalShoppingCart)
+                .Permit(GoldPackStateMachineTrigger.OfferStripeButtonClicked, GoldPackSellingState.StripeShoppingCart)
+                .Permit(GoldPackStateMachineTrigger.OfferAlreadyHaveKeyClicked, GoldPackSellingState.EnterKey)
+                .Permit(GoldPackStateMachineTrigger.CloseClicked, GoldPackSellingState.DiscountOffer)
                 .OnEntry(OnOfferShow);
 
-            _stateMachine.Configure(S.DiscountOffer)
-                .Permit(T.OfferPayPalButtonClicked, S.OpenPayPalShoppingCartFromDiscount)
-                .Permit(T.OfferStripeButtonClicked, S.StripeShoppingCartFromDiscount)
-                .Permit(T.OfferAlreadyHaveKeyClicked, S.EnterKeyFromDiscount)
-                .Permit(T.CloseClicked, S.Completed)
+            _stateMachine.Configure(GoldPackSellingState.DiscountOffer)
+                .Permit(GoldPackStateMachineTrigger.OfferPayPalButtonClicked, GoldPackSellingState.OpenPayPalShoppingCartFromDiscount)
+                .Permit(GoldPackStateMachineTrigger.OfferStripeButtonClicked, GoldPackSellingState.StripeShoppingCartFromDiscount)
+                .Permit(GoldPackStateMachineTrigger.OfferAlreadyHaveKeyClicked, GoldPackSellingState.EnterKeyFromDiscount)
+                .Permit(GoldPackStateMachineTrigger.CloseClicked, GoldPackSellingState.Completed)
                 .OnEntry(OnDiscountOfferShow);
 
-            _stateMachine.Configure(S.OpenPayPalShoppingCart)
-                .Permit(T.ShoppingCartOpened, S.EnterKey)
-                .OnEntryFrom(Wrap(T.OfferPayPalButtonClicked), OnPayPalShoppingCartOpening)
+            _stateMachine.Configure(GoldPackSellingState.OpenPayPalShoppingCart)
+                .Permit(GoldPackStateMachineTrigger.ShoppingCartOpened, GoldPackSellingState.EnterKey)
+                .OnEntryFrom(WrapTriggerWithParameters(GoldPackStateMachineTrigger.OfferPayPalButtonClicked), OnPayPalShoppingCartOpening)
                 .OnEntry(CloseStripeShoppingCartView);
 
-            _stateMachine.Configure(S.OpenPayPalShoppingCartFromDiscount)
-                .Permit(T.ShoppingCartOpened, S.EnterKeyFromDiscount)
-                .OnEntryFrom(Wrap(T.OfferPayPalButtonClicked), OnPayPalShoppingCartOpening)
+            _stateMachine.Configure(GoldPackSellingState.OpenPayPalShoppingCartFromDiscount)
+                .Permit(GoldPackStateMachineTrigger.ShoppingCartOpened, GoldPackSellingState.EnterKeyFromDiscount)
+                .OnEntryFrom(WrapTriggerWithParameters(GoldPackStateMachineTrigger.OfferPayPalButtonClicked), OnPayPalShoppingCartOpening)
                 .OnEntry(CloseStripeShoppingCartView);
 
-            _stateMachine.Configure(S.StripeShoppingCart)
-                .Permit(T.CloseClicked, S.EnterKey)
-                .Permit(T.PayClicked, S.PaymentProcessing)
-                .Permit(T.PayPalTabOpened, S.OpenPayPalTab)
-                .OnEntryFrom(Wrap(T.OfferStripeButtonClicked), OnPayWithCardClicked)
-                .OnEntryFrom(Wrap(T.PaymentProcessSuccessful), OnStripeShoppingCartPaymentProcessSuccessful);
+            _stateMachine.Configure(GoldPackSellingState.StripeShoppingCart)
+                .Permit(GoldPackStateMachineTrigger.CloseClicked, GoldPackSellingState.EnterKey)
+                .Permit(GoldPackStateMachineTrigger.PayClicked, GoldPackSellingState.PaymentProcessing)
+                .Permit(GoldPackStateMachineTrigger.PayPalTabOpened, GoldPackSellingState.OpenPayPalTab)
+                .OnEntryFrom(WrapTriggerWithParameters(GoldPackStateMachineTrigger.OfferStripeButtonClicked), OnPayWithCardClicked)
+                .OnEntryFrom(WrapTriggerWithParameters(GoldPackStateMachineTrigger.PaymentProcessSuccessful), OnStripeShoppingCartPaymentProcessSuccessful);
 
-            _stateMachine.Configure(S.PaymentProcessing)
-                .Permit(T.CardPreCheckFail, S.StripeShoppingCart)
-                .Permit(T.PaymentProcessSuccessful, S.StripeShoppingCart)
-                .Permit(T.PaymentProcessFail, S.StripeShoppingCart)
-                .Permit(T.CloseClicked, S.EnterKey)
-                .OnEntryFrom(Wrap(T.PayClicked), OnStripeShoppingCartPayButtonClicked);
+            _stateMachine.Configure(GoldPackSellingState.PaymentProcessing)
+                .Permit(GoldPackStateMachineTrigger.CardPreCheckFail, GoldPackSellingState.StripeShoppingCart)
+                .Permit(GoldPackStateMachineTrigger.PaymentProcessSuccessful, GoldPackSellingState.StripeShoppingCart)
+                .Permit(GoldPackStateMachineTrigger.PaymentProcessFail, GoldPackSellingState.StripeShoppingCart)
+                .Permit(GoldPackStateMachineTrigger.CloseClicked, GoldPackSellingState.EnterKey)
+                .OnEntryFrom(WrapTriggerWithParameters(GoldPackStateMachineTrigger.PayClicked), OnStripeShoppingCartPayButtonClicked);
 
-            _stateMachine.Configure(S.StripeShoppingCartFromDiscount)
-                .Permit(T.CloseClicked, S.EnterKeyFromDiscount)
-                .Permit(T.PayClicked, S.PaymentProcessingFromDiscount)
-                .Permit(T.PayPalTabOpened, S.OpenPayPalTabFromDiscount)
-                .OnEntryFrom(Wrap(T.OfferStripeButtonClicked), OnPayWithCardClicked)
-                .OnEntryFrom(Wrap(T.PaymentProcessSuccessful), OnStripeShoppingCartPaymentProcessSuccessful);
+            _stateMachine.Configure(GoldPackSellingState.StripeShoppingCartFromDiscount)
+                .Permit(GoldPackStateMachineTrigger.CloseClicked, GoldPackSellingState.EnterKeyFromDiscount)
+                .Permit(GoldPackStateMachineTrigger.PayClicked, GoldPackSellingState.PaymentProcessingFromDiscount)
+                .Permit(GoldPackStateMachineTrigger.PayPalTabOpened, GoldPackSellingState.OpenPayPalTabFromDiscount)
+                .OnEntryFrom(WrapTriggerWithParameters(GoldPackStateMachineTrigger.OfferStripeButtonClicked), OnPayWithCardClicked)
+                .OnEntryFrom(WrapTriggerWithParameters(GoldPackStateMachineTrigger.PaymentProcessSuccessful), OnStripeShoppingCartPaymentProcessSuccessful);
 
-            _stateMachine.Configure(S.PaymentProcessingFromDiscount)
-                .Permit(T.CardPreCheckFail, S.StripeShoppingCartFromDiscount)
-                .Permit(T.PaymentProcessSuccessful, S.StripeShoppingCartFromDiscount)
-                .Permit(T.PaymentProcessFail, S.StripeShoppingCartFromDiscount)
-                .Permit(T.CloseClicked, S.EnterKeyFromDiscount)
-                .OnEntryFrom(Wrap(T.PayClicked), OnStripeShoppingCartPayButtonClicked);
+            _stateMachine.Configure(GoldPackSellingState.PaymentProcessingFromDiscount)
+                .Permit(GoldPackStateMachineTrigger.CardPreCheckFail, GoldPackSellingState.StripeShoppingCartFromDiscount)
+                .Permit(GoldPackStateMachineTrigger.PaymentProcessSuccessful, GoldPackSellingState.StripeShoppingCartFromDiscount)
+                .Permit(GoldPackStateMachineTrigger.PaymentProcessFail, GoldPackSellingState.StripeShoppingCartFromDiscount)
+                .Permit(GoldPackStateMachineTrigger.CloseClicked, GoldPackSellingState.EnterKeyFromDiscount)
+                .OnEntryFrom(WrapTriggerWithParameters(GoldPackStateMachineTrigger.PayClicked), OnStripeShoppingCartPayButtonClicked);
 
-            _stateMachine.Configure(S.OpenPayPalTab)
-                .Permit(T.CloseClicked, S.EnterKey)
-                .Permit(T.PayPalTabClosed, S.StripeShoppingCart)
-                .Permit(T.OfferPayPalButtonClicked, S.OpenPayPalShoppingCart)
-                .Ignore(T.PayPalTabOpened)
-                .OnEntryFrom(Wrap(T.PayPalTabOpened), OnPayPalTabOpened);
+            _stateMachine.Configure(GoldPackSellingState.OpenPayPalTab)
+                .Permit(GoldPackStateMachineTrigger.CloseClicked, GoldPackSellingState.EnterKey)
+                .Permit(GoldPackStateMachineTrigger.PayPalTabClosed, GoldPackSellingState.StripeShoppingCart)
+                .Permit(GoldPackStateMachineTrigger.OfferPayPalButtonClicked, GoldPackSellingState.OpenPayPalShoppingCart)
+                .Ignore(GoldPackStateMachineTrigger.PayPalTabOpened)
+                .OnEntryFrom(WrapTriggerWithParameters(GoldPackStateMachineTrigger.PayPalTabOpened), OnPayPalTabOpened);
 
-            _stateMachine.Configure(S.OpenPayPalTabFromDiscount)
-                .Permit(T.CloseClicked, S.EnterKeyFromDiscount)
-                .Permit(T.OfferPayPalButtonClicked, S.OpenPayPalShoppingCartFromDiscount)
-                .Permit(T.PayPalTabClosed, S.StripeShoppingCartFromDiscount)
-                .Ignore(T.PayPalTabOpened)
-                .OnEntryFrom(Wrap(T.PayPalTabOpened), OnPayPalTabOpened);
+            _stateMachine.Configure(GoldPackSellingState.OpenPayPalTabFromDiscount)
+                .Permit(GoldPackStateMachineTrigger.CloseClicked, GoldPackSellingState.EnterKeyFromDiscount)
+                .Permit(GoldPackStateMachineTrigger.OfferPayPalButtonClicked, GoldPackSellingState.OpenPayPalShoppingCartFromDiscount)
+                .Permit(GoldPackStateMachineTrigger.PayPalTabClosed, GoldPackSellingState.StripeShoppingCartFromDiscount)
+                .Ignore(GoldPackStateMachineTrigger.PayPalTabOpened)
+                .OnEntryFrom(WrapTriggerWithParameters(GoldPackStateMachineTrigger.PayPalTabOpened), OnPayPalTabOpened);
 
-            _stateMachine.Configure(S.EnterKey)
-                .Permit(T.EnterKeyGetFreeKey, S.OpenReferalUrl)
-                .Permit(T.CloseClicked, S.DiscountOffer)
-                .Permit(T.EnterKeyTyping, S.EnterKeyTyping)
-                .Permit(T.EnterKeyGetKey, S.Offer)
+            _stateMachine.Configure(GoldPackSellingState.EnterKey)
+                .Permit(GoldPackStateMachineTrigger.EnterKeyGetFreeKey, GoldPackSellingState.OpenReferalUrl)
+                .Permit(GoldPackStateMachineTrigger.CloseClicked, GoldPackSellingState.DiscountOffer)
+                .Permit(GoldPackStateMachineTrigger.EnterKeyTyping, GoldPackSellingState.EnterKeyTyping)
+                .Permit(GoldPackStateMachineTrigger.EnterKeyGetKey, GoldPackSellingState.Offer)
                 .OnEntry(OnEnterKeyShow);
 
-            _stateMachine.Configure(S.EnterKeyFromDiscount)
-                .Permit(T.EnterKeyGetFreeKey, S.OpenReferalUrlFromDiscount)
-                .Permit(T.CloseClicked, S.Completed)
-                .Permit(T.EnterKeyTyping, S.EnterKeyTypingFromDiscount)
-                .Permit(T.EnterKeyGetKey, S.DiscountOffer)
+            _stateMachine.Configure(GoldPackSellingState.EnterKeyFromDiscount)
+                .Permit(GoldPackStateMachineTrigger.EnterKeyGetFreeKey, GoldPackSellingState.OpenReferalUrlFromDiscount)
+                .Permit(GoldPackStateMachineTrigger.CloseClicked, GoldPackSellingState.Completed)
+                .Permit(GoldPackStateMachineTrigger.EnterKeyTyping, GoldPackSellingState.EnterKeyTypingFromDiscount)
+                .Permit(GoldPackStateMachineTrigger.EnterKeyGetKey, GoldPackSellingState.DiscountOffer)
                 .OnEntry(OnEnterKeyShow);
 
-            _stateMachine.Configure(S.EnterKeyTyping)
-                .Permit(T.EnterKeyGetFreeKey, S.OpenReferalUrl)
-                .PermitReentry(T.EnterKeyTyping)
-                .Permit(T.CloseClicked, S.DiscountOffer)
-                .Permit(T.EnterKeyAccept, S.EnterKeyAccept)
-                .Permit(T.EnterKeyGetKey, S.Offer)
-                .OnEntryFrom(Wrap(T.EnterKeyTyping), OnEnterKeyTyping);
+            _stateMachine.Configure(GoldPackSellingState.EnterKeyTyping)
+                .Permit(GoldPackStateMachineTrigger.EnterKeyGetFreeKey, GoldPackSellingState.OpenReferalUrl)
+                .PermitReentry(GoldPackStateMachineTrigger.EnterKeyTyping)
+                .Permit(GoldPackStateMachineTrigger.CloseClicked, GoldPackSellingState.DiscountOffer)
+                .Permit(GoldPackStateMachineTrigger.EnterKeyAccept, GoldPackSellingState.EnterKeyAccept)
+                .Permit(GoldPackStateMachineTrigger.EnterKeyGetKey, GoldPackSellingState.Offer)
+                .OnEntryFrom(WrapTriggerWithParameters(GoldPackStateMachineTrigger.EnterKeyTyping), OnEnterKeyTyping);
 
-            _stateMachine.Configure(S.EnterKeyTypingFromDiscount)
-                .Permit(T.EnterKeyGetFreeKey, S.OpenReferalUrlFromDiscount)
-                .PermitReentry(T.EnterKeyTyping)
-                .Permit(T.CloseClicked, S.Completed)
-                .Permit(T.EnterKeyAccept, S.EnterKeyAccept)
-                .Permit(T.EnterKeyGetKey, S.DiscountOffer)
-                .OnEntryFrom(Wrap(T.EnterKeyTyping), OnEnterKeyTyping);
+            _stateMachine.Configure(GoldPackSellingState.EnterKeyTypingFromDiscount)
+                .Permit(GoldPackStateMachineTrigger.EnterKeyGetFreeKey, GoldPackSellingState.OpenReferalUrlFromDiscount)
+                .PermitReentry(GoldPackStateMachineTrigger.EnterKeyTyping)
+                .Permit(GoldPackStateMachineTrigger.CloseClicked, GoldPackSellingState.Completed)
+                .Permit(GoldPackStateMachineTrigger.EnterKeyAccept, GoldPackSellingState.EnterKeyAccept)
+                .Permit(GoldPackStateMachineTrigger.EnterKeyGetKey, GoldPackSellingState.DiscountOffer)
+                .OnEntryFrom(WrapTriggerWithParameters(GoldPackStateMachineTrigger.EnterKeyTyping), OnEnterKeyTyping);
 
             // The free-key link opens the referral page; the wizard then fires OpenedReferalUrl, which
             // returns to key entry without raising an event.
-            _stateMachine.Configure(S.OpenReferalUrl)
-                .Permit(T.OpenedReferalUrl, S.EnterKeyTyping)
-                .OnEntryFrom(Wrap(T.EnterKeyGetFreeKey), OnReferalUrlOpening);
+            _stateMachine.Configure(GoldPackSellingState.OpenReferalUrl)
+                .Permit(GoldPackStateMachineTrigger.OpenedReferalUrl, GoldPackSellingState.EnterKeyTyping)
+                .OnEntryFrom(WrapTriggerWithParameters(GoldPackStateMachineTrigger.EnterKeyGetFreeKey), OnReferalUrlOpening);
 
-            _stateMachine.Configure(S.OpenReferalUrlFromDiscount)
-                .Permit(T.OpenedReferalUrl, S.EnterKeyTypingFromDiscount)
-                .OnEntryFrom(Wrap(T.EnterKeyGetFreeKey), OnReferalUrlOpening);
+            _stateMachine.Configure(GoldPackSellingState.OpenReferalUrlFromDiscount)
+                .Permit(GoldPackStateMachineTrigger.OpenedReferalUrl, GoldPackSellingState.EnterKeyTypingFromDiscount)
+                .OnEntryFrom(WrapTriggerWithParameters(GoldPackStateMachineTrigger.EnterKeyGetFreeKey), OnReferalUrlOpening);
 
-            _stateMachine.Configure(S.EnterKeyAccept)
-                .Permit(T.CloseClicked, S.Completed)
-                .Permit(T.SuccessDialogShow, S.SuccessDialog)
-                .OnEntryFrom(Wrap(T.EnterKeyAccept), OnEnterKeyAccept);
+            _stateMachine.Configure(GoldPackSellingState.EnterKeyAccept)
+                .Permit(GoldPackStateMachineTrigger.CloseClicked, GoldPackSellingState.Completed)
+                .Permit(GoldPackStateMachineTrigger.SuccessDialogShow, GoldPackSellingState.SuccessDialog)
+                .OnEntryFrom(WrapTriggerWithParameters(GoldPackStateMachineTrigger.EnterKeyAccept), OnEnterKeyAccept);
 
-            _stateMachine.Configure(S.EnterKeyInstalled)
-                .Permit(T.CloseClicked, S.Initial)
-                .OnEntryFrom(Wrap(T.EnterKeyInstalledShow), OnEnterKeyInstalledShow);
+            _stateMachine.Configure(GoldPackSellingState.EnterKeyInstalled)
+                .Permit(GoldPackStateMachineTrigger.CloseClicked, GoldPackSellingState.Initial)
+                .OnEntryFrom(WrapTriggerWithParameters(GoldPackStateMachineTrigger.EnterKeyInstalledShow), OnEnterKeyInstalledShow);
 
-            _stateMachine.Configure(S.SuccessDialog)
-                .Permit(T.CloseClicked, S.Completed)
-                .Permit(T.SuccessDialogOkClicked, S.Completed)
+            _stateMachine.Configure(GoldPackSellingState.SuccessDialog)
+                .Permit(GoldPackStateMachineTrigger.CloseClicked, GoldPackSellingState.Completed)
+                .Permit(GoldPackStateMachineTrigger.SuccessDialogOkClicked, GoldPackSellingState.Completed)
                 .OnEntry(OnSuccessDialog);
 
-            _stateMachine.Configure(S.Completed)
-                .Permit(T.CompletedEventFired, S.Initial)
+            _stateMachine.Configure(GoldPackSellingState.Completed)
+                .Permit(GoldPackStateMachineTrigger.CompletedEventFired, GoldPackSellingState.Initial)
                 .OnEntry(OnCompleted);
         }
 
@@ -181,7 +180,7 @@ namespace Monetization.Packs.GoldPackWithStripe
             _wrapper.Execute(() =>
             {
                 Completed?.Invoke();
-                Fire(T.CompletedEventFired);
+                Fire(GoldPackStateMachineTrigger.CompletedEventFired);
             });
         }
 
@@ -190,27 +189,27 @@ namespace Monetization.Packs.GoldPackWithStripe
             _wrapper.Execute(() => SuccessDialog?.Invoke(this, EventArgs.Empty));
         }
 
-        public void Fire(T trigger, params object[] parameters)
+        public void Fire(GoldPackStateMachineTrigger trigger, params object[] parameters)
         {
             try
             {
                 _triggersStack.Push(trigger);
-                _stateMachine.Fire<object>(Wrap(trigger), parameters);
+                _stateMachine.Fire<object>(WrapTriggerWithParameters(trigger), parameters);
             }
             catch (InvalidOperationException e)
             {
                 var bobTheBuilder = new StringBuilder();
                 bobTheBuilder.AppendLine(e.Message);
                 bobTheBuilder.AppendLine("Triggers stack:");
-                while (_triggersStack.TryPop(out T t))
+                while (_triggersStack.TryPop(out GoldPackStateMachineTrigger t))
                     bobTheBuilder.AppendLine(t.ToString());
                 throw new InvalidOperationException(bobTheBuilder.ToString(), e);
             }
         }
 
-        private StateMachine<S, T>.TriggerWithParameters<object> Wrap(T trigger)
+        private StateMachine<GoldPackSellingState, GoldPackStateMachineTrigger>.TriggerWithParameters<object> WrapTriggerWithParameters(GoldPackStateMachineTrigger trigger)
         {
-            return new StateMachine<S, T>.TriggerWithParameters<object>(trigger);
+            return new StateMachine<GoldPackSellingState, GoldPackStateMachineTrigger>.TriggerWithParameters<object>(trigger);
         }
 
         private void OnPayPalShoppingCartOpening(object param)

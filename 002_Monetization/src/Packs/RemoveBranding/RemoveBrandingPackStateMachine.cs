@@ -3,9 +3,8 @@ using System.Collections.Concurrent;
 using System.Text;
 using Common.Tools;
 using Monetization.Payments;
+using Monetization.Wizards.RemoveBranding;
 using Stateless;
-using S = Monetization.Wizards.RemoveBranding.RemoveBrandingPackSellingState;
-using T = Monetization.Wizards.RemoveBranding.RemoveBrandingPackStateMachineTrigger;
 
 namespace Monetization.Packs.RemoveBranding
 {
@@ -18,9 +17,9 @@ namespace Monetization.Packs.RemoveBranding
     {
         private readonly IExecutor _wrapper;
 
-        private readonly StateMachine<S, T> _stateMachine;
+        private readonly StateMachine<RemoveBrandingPackSellingState, RemoveBrandingPackStateMachineTrigger> _stateMachine;
 
-        private readonly ConcurrentStack<T> _triggersStack = new ConcurrentStack<T>();
+        private readonly ConcurrentStack<RemoveBrandingPackStateMachineTrigger> _triggersStack = new ConcurrentStack<RemoveBrandingPackStateMachineTrigger>();
 
         public event EventHandler<OfferAcceptedEventArgs> StripeShoppingCartOpening;
         public event EventHandler<OfferAcceptedEventArgs> PayPalShoppingCartOpening;
@@ -37,131 +36,131 @@ namespace Monetization.Packs.RemoveBranding
         public event EventHandler CloseStripeShoppingCart;
         public event Action Completed;
 
-        public S CurrentState { get; private set; }
+        public RemoveBrandingPackSellingState CurrentState { get; private set; }
 
-        public RemoveBrandingPackStateMachine(IExecutor wrapper, S initial = S.Initial)
+        public RemoveBrandingPackStateMachine(IExecutor wrapper, RemoveBrandingPackSellingState initial = RemoveBrandingPackSellingState.Initial)
         {
             _wrapper = wrapper;
             CurrentState = initial;
 
-            _stateMachine = new StateMachine<S, T>(() => CurrentState, s => CurrentState = s);
+            _stateMachine = new StateMachine<RemoveBrandingPackSellingState, RemoveBrandingPackStateMachineTrigger>(() => CurrentState, s => CurrentState = s);
 
-            _stateMachine.Configure(S.Initial)
-                .Permit(T.OfferShow, S.Offer)
-                .Permit(T.EnterKeyInstalledShow, S.EnterKeyInstalled);
+            _stateMachine.Configure(RemoveBrandingPackSellingState.Initial)
+                .Permit(RemoveBrandingPackStateMachineTrigger.OfferShow, RemoveBrandingPackSellingState.Offer)
+                .Permit(RemoveBrandingPackStateMachineTrigger.EnterKeyInstalledShow, RemoveBrandingPackSellingState.EnterKeyInstalled);
 
-            _stateMachine.Configure(S.Offer)
-                .Permit(T.OfferPayPalButtonClicked, S.OpenPayPalShoppingCart)
-                .Permit(T.OfferStripeButtonClicked, S.StripeShoppingCart)
-                .Permit(T.OfferAlreadyHaveKeyClicked, S.EnterKey)
-                .Permit(T.CloseClicked, S.DiscountOffer)
+            _stateMachine.Configure(RemoveBrandingPackSellingState.Offer)
+                .Permit(RemoveBrandingPackStateMachineTrigger.OfferPayPalButtonClicked, RemoveBrandingPackSellingState.OpenPayPalShoppingCart)
+                .Permit(RemoveBrandingPackStateMachineTrigger.OfferStripeButtonClicked, RemoveBrandingPackSellingState.StripeShoppingCart)
+                .Permit(RemoveBrandingPackStateMachineTrigger.OfferAlreadyHaveKeyClicked, RemoveBrandingPackSellingState.EnterKey)
+                .Permit(RemoveBrandingPackStateMachineTrigger.CloseClicked, RemoveBrandingPackSellingState.DiscountOffer)
                 .OnEntry(OnOfferShow);
 
-            _stateMachine.Configure(S.DiscountOffer)
-                .Permit(T.OfferPayPalButtonClicked, S.OpenPayPalShoppingCartFromDiscount)
-                .Permit(T.OfferStripeButtonClicked, S.StripeShoppingCartFromDiscount)
-                .Permit(T.OfferAlreadyHaveKeyClicked, S.EnterKeyFromDiscount)
-                .Permit(T.CloseClicked, S.Completed)
+            _stateMachine.Configure(RemoveBrandingPackSellingState.DiscountOffer)
+                .Permit(RemoveBrandingPackStateMachineTrigger.OfferPayPalButtonClicked, RemoveBrandingPackSellingState.OpenPayPalShoppingCartFromDiscount)
+                .Permit(RemoveBrandingPackStateMachineTrigger.OfferStripeButtonClicked, RemoveBrandingPackSellingState.StripeShoppingCartFromDiscount)
+                .Permit(RemoveBrandingPackStateMachineTrigger.OfferAlreadyHaveKeyClicked, RemoveBrandingPackSellingState.EnterKeyFromDiscount)
+                .Permit(RemoveBrandingPackStateMachineTrigger.CloseClicked, RemoveBrandingPackSellingState.Completed)
                 .OnEntry(OnDiscountOfferShow);
 
-            _stateMachine.Configure(S.OpenPayPalShoppingCart)
-                .Permit(T.PayPalShoppingCartOpened, S.EnterKey)
-                .OnEntryFrom(Wrap(T.OfferPayPalButtonClicked), OnPayPalShoppingCartOpening)
+            _stateMachine.Configure(RemoveBrandingPackSellingState.OpenPayPalShoppingCart)
+                .Permit(RemoveBrandingPackStateMachineTrigger.PayPalShoppingCartOpened, RemoveBrandingPackSellingState.EnterKey)
+                .OnEntryFrom(WrapTriggerWithParameters(RemoveBrandingPackStateMachineTrigger.OfferPayPalButtonClicked), OnPayPalShoppingCartOpening)
                 .OnEntry(CloseStripeShoppingCartView);
 
-            _stateMachine.Configure(S.OpenPayPalShoppingCartFromDiscount)
-                .Permit(T.PayPalShoppingCartOpened, S.EnterKeyFromDiscount)
-                .OnEntryFrom(Wrap(T.OfferPayPalButtonClicked), OnPayPalShoppingCartOpening)
+            _stateMachine.Configure(RemoveBrandingPackSellingState.OpenPayPalShoppingCartFromDiscount)
+                .Permit(RemoveBrandingPackStateMachineTrigger.PayPalShoppingCartOpened, RemoveBrandingPackSellingState.EnterKeyFromDiscount)
+                .OnEntryFrom(WrapTriggerWithParameters(RemoveBrandingPackStateMachineTrigger.OfferPayPalButtonClicked), OnPayPalShoppingCartOpening)
                 .OnEntry(CloseStripeShoppingCartView);
 
-            _stateMachine.Configure(S.StripeShoppingCart)
-                .Permit(T.CloseClicked, S.EnterKey)
-                .Permit(T.PayClicked, S.PaymentProcessing)
-                .Permit(T.PayPalTabOpened, S.OpenPayPalTab)
-                .OnEntryFrom(Wrap(T.OfferStripeButtonClicked), OnPayWithCardClicked)
-                .OnEntryFrom(Wrap(T.PaymentProcessSuccessful), OnStripeShoppingCartPaymentProcessSuccessful);
+            _stateMachine.Configure(RemoveBrandingPackSellingState.StripeShoppingCart)
+                .Permit(RemoveBrandingPackStateMachineTrigger.CloseClicked, RemoveBrandingPackSellingState.EnterKey)
+                .Permit(RemoveBrandingPackStateMachineTrigger.PayClicked, RemoveBrandingPackSellingState.PaymentProcessing)
+                .Permit(RemoveBrandingPackStateMachineTrigger.PayPalTabOpened, RemoveBrandingPackSellingState.OpenPayPalTab)
+                .OnEntryFrom(WrapTriggerWithParameters(RemoveBrandingPackStateMachineTrigger.OfferStripeButtonClicked), OnPayWithCardClicked)
+                .OnEntryFrom(WrapTriggerWithParameters(RemoveBrandingPackStateMachineTrigger.PaymentProcessSuccessful), OnStripeShoppingCartPaymentProcessSuccessful);
 
-            _stateMachine.Configure(S.PaymentProcessing)
-                .Permit(T.CardPreCheckFail, S.StripeShoppingCart)
-                .Permit(T.PaymentProcessSuccessful, S.StripeShoppingCart)
-                .Permit(T.PaymentProcessFail, S.StripeShoppingCart)
-                .Permit(T.CloseClicked, S.EnterKey)
-                .OnEntryFrom(Wrap(T.PayClicked), OnStripeShoppingCartPayButtonClicked);
+            _stateMachine.Configure(RemoveBrandingPackSellingState.PaymentProcessing)
+                .Permit(RemoveBrandingPackStateMachineTrigger.CardPreCheckFail, RemoveBrandingPackSellingState.StripeShoppingCart)
+                .Permit(RemoveBrandingPackStateMachineTrigger.PaymentProcessSuccessful, RemoveBrandingPackSellingState.StripeShoppingCart)
+                .Permit(RemoveBrandingPackStateMachineTrigger.PaymentProcessFail, RemoveBrandingPackSellingState.StripeShoppingCart)
+                .Permit(RemoveBrandingPackStateMachineTrigger.CloseClicked, RemoveBrandingPackSellingState.EnterKey)
+                .OnEntryFrom(WrapTriggerWithParameters(RemoveBrandingPackStateMachineTrigger.PayClicked), OnStripeShoppingCartPayButtonClicked);
 
-            _stateMachine.Configure(S.StripeShoppingCartFromDiscount)
-                .Permit(T.CloseClicked, S.EnterKeyFromDiscount)
-                .Permit(T.PayClicked, S.PaymentProcessingFromDiscount)
-                .Permit(T.PayPalTabOpened, S.OpenPayPalTabFromDiscount)
-                .OnEntryFrom(Wrap(T.OfferStripeButtonClicked), OnPayWithCardClicked)
-                .OnEntryFrom(Wrap(T.PaymentProcessSuccessful), OnStripeShoppingCartPaymentProcessSuccessful);
+            _stateMachine.Configure(RemoveBrandingPackSellingState.StripeShoppingCartFromDiscount)
+                .Permit(RemoveBrandingPackStateMachineTrigger.CloseClicked, RemoveBrandingPackSellingState.EnterKeyFromDiscount)
+                .Permit(RemoveBrandingPackStateMachineTrigger.PayClicked, RemoveBrandingPackSellingState.PaymentProcessingFromDiscount)
+                .Permit(RemoveBrandingPackStateMachineTrigger.PayPalTabOpened, RemoveBrandingPackSellingState.OpenPayPalTabFromDiscount)
+                .OnEntryFrom(WrapTriggerWithParameters(RemoveBrandingPackStateMachineTrigger.OfferStripeButtonClicked), OnPayWithCardClicked)
+                .OnEntryFrom(WrapTriggerWithParameters(RemoveBrandingPackStateMachineTrigger.PaymentProcessSuccessful), OnStripeShoppingCartPaymentProcessSuccessful);
 
-            _stateMachine.Configure(S.PaymentProcessingFromDiscount)
-                .Permit(T.CardPreCheckFail, S.StripeShoppingCartFromDiscount)
-                .Permit(T.PaymentProcessSuccessful, S.StripeShoppingCartFromDiscount)
-                .Permit(T.PaymentProcessFail, S.StripeShoppingCartFromDiscount)
-                .Permit(T.CloseClicked, S.EnterKeyFromDiscount)
-                .OnEntryFrom(Wrap(T.PayClicked), OnStripeShoppingCartPayButtonClicked);
+            _stateMachine.Configure(RemoveBrandingPackSellingState.PaymentProcessingFromDiscount)
+                .Permit(RemoveBrandingPackStateMachineTrigger.CardPreCheckFail, RemoveBrandingPackSellingState.StripeShoppingCartFromDiscount)
+                .Permit(RemoveBrandingPackStateMachineTrigger.PaymentProcessSuccessful, RemoveBrandingPackSellingState.StripeShoppingCartFromDiscount)
+                .Permit(RemoveBrandingPackStateMachineTrigger.PaymentProcessFail, RemoveBrandingPackSellingState.StripeShoppingCartFromDiscount)
+                .Permit(RemoveBrandingPackStateMachineTrigger.CloseClicked, RemoveBrandingPackSellingState.EnterKeyFromDiscount)
+                .OnEntryFrom(WrapTriggerWithParameters(RemoveBrandingPackStateMachineTrigger.PayClicked), OnStripeShoppingCartPayButtonClicked);
 
-            _stateMachine.Configure(S.OpenPayPalTab)
-                .Permit(T.CloseClicked, S.EnterKey)
-                .Permit(T.PayPalTabClosed, S.StripeShoppingCart)
-                .Permit(T.OfferPayPalButtonClicked, S.OpenPayPalShoppingCart)
-                .Ignore(T.PayPalTabOpened)
-                .OnEntryFrom(Wrap(T.PayPalTabOpened), OnPayPalTabOpened);
+            _stateMachine.Configure(RemoveBrandingPackSellingState.OpenPayPalTab)
+                .Permit(RemoveBrandingPackStateMachineTrigger.CloseClicked, RemoveBrandingPackSellingState.EnterKey)
+                .Permit(RemoveBrandingPackStateMachineTrigger.PayPalTabClosed, RemoveBrandingPackSellingState.StripeShoppingCart)
+                .Permit(RemoveBrandingPackStateMachineTrigger.OfferPayPalButtonClicked, RemoveBrandingPackSellingState.OpenPayPalShoppingCart)
+                .Ignore(RemoveBrandingPackStateMachineTrigger.PayPalTabOpened)
+                .OnEntryFrom(WrapTriggerWithParameters(RemoveBrandingPackStateMachineTrigger.PayPalTabOpened), OnPayPalTabOpened);
 
-            _stateMachine.Configure(S.OpenPayPalTabFromDiscount)
-                .Permit(T.CloseClicked, S.EnterKeyFromDiscount)
-                .Permit(T.OfferPayPalButtonClicked, S.OpenPayPalShoppingCartFromDiscount)
-                .Permit(T.PayPalTabClosed, S.StripeShoppingCartFromDiscount)
-                .Ignore(T.PayPalTabOpened)
-                .OnEntryFrom(Wrap(T.PayPalTabOpened), OnPayPalTabOpened);
+            _stateMachine.Configure(RemoveBrandingPackSellingState.OpenPayPalTabFromDiscount)
+                .Permit(RemoveBrandingPackStateMachineTrigger.CloseClicked, RemoveBrandingPackSellingState.EnterKeyFromDiscount)
+                .Permit(RemoveBrandingPackStateMachineTrigger.OfferPayPalButtonClicked, RemoveBrandingPackSellingState.OpenPayPalShoppingCartFromDiscount)
+                .Permit(RemoveBrandingPackStateMachineTrigger.PayPalTabClosed, RemoveBrandingPackSellingState.StripeShoppingCartFromDiscount)
+                .Ignore(RemoveBrandingPackStateMachineTrigger.PayPalTabOpened)
+                .OnEntryFrom(WrapTriggerWithParameters(RemoveBrandingPackStateMachineTrigger.PayPalTabOpened), OnPayPalTabOpened);
 
-            _stateMachine.Configure(S.EnterKey)
-                .Ignore(T.EnterKeyGetFreeKey)
-                .Permit(T.CloseClicked, S.DiscountOffer)
-                .Permit(T.EnterKeyTyping, S.EnterKeyTyping)
-                .Permit(T.EnterKeyGetKey, S.Offer)
+            _stateMachine.Configure(RemoveBrandingPackSellingState.EnterKey)
+                .Ignore(RemoveBrandingPackStateMachineTrigger.EnterKeyGetFreeKey)
+                .Permit(RemoveBrandingPackStateMachineTrigger.CloseClicked, RemoveBrandingPackSellingState.DiscountOffer)
+                .Permit(RemoveBrandingPackStateMachineTrigger.EnterKeyTyping, RemoveBrandingPackSellingState.EnterKeyTyping)
+                .Permit(RemoveBrandingPackStateMachineTrigger.EnterKeyGetKey, RemoveBrandingPackSellingState.Offer)
                 .OnEntry(OnEnterKeyShow);
 
-            _stateMachine.Configure(S.EnterKeyFromDiscount)
-                .Ignore(T.EnterKeyGetFreeKey)
-                .Permit(T.CloseClicked, S.Completed)
-                .Permit(T.EnterKeyTyping, S.EnterKeyTypingFromDiscount)
-                .Permit(T.EnterKeyGetKey, S.DiscountOffer)
+            _stateMachine.Configure(RemoveBrandingPackSellingState.EnterKeyFromDiscount)
+                .Ignore(RemoveBrandingPackStateMachineTrigger.EnterKeyGetFreeKey)
+                .Permit(RemoveBrandingPackStateMachineTrigger.CloseClicked, RemoveBrandingPackSellingState.Completed)
+                .Permit(RemoveBrandingPackStateMachineTrigger.EnterKeyTyping, RemoveBrandingPackSellingState.EnterKeyTypingFromDiscount)
+                .Permit(RemoveBrandingPackStateMachineTrigger.EnterKeyGetKey, RemoveBrandingPackSellingState.DiscountOffer)
                 .OnEntry(OnEnterKeyShow);
 
-            _stateMachine.Configure(S.EnterKeyTyping)
-                .Ignore(T.EnterKeyGetFreeKey)
-                .PermitReentry(T.EnterKeyTyping)
-                .Permit(T.CloseClicked, S.DiscountOffer)
-                .Permit(T.EnterKeyAccept, S.EnterKeyAccept)
-                .Permit(T.EnterKeyGetKey, S.Offer)
-                .OnEntryFrom(Wrap(T.EnterKeyTyping), OnEnterKeyTyping);
+            _stateMachine.Configure(RemoveBrandingPackSellingState.EnterKeyTyping)
+                .Ignore(RemoveBrandingPackStateMachineTrigger.EnterKeyGetFreeKey)
+                .PermitReentry(RemoveBrandingPackStateMachineTrigger.EnterKeyTyping)
+                .Permit(RemoveBrandingPackStateMachineTrigger.CloseClicked, RemoveBrandingPackSellingState.DiscountOffer)
+                .Permit(RemoveBrandingPackStateMachineTrigger.EnterKeyAccept, RemoveBrandingPackSellingState.EnterKeyAccept)
+                .Permit(RemoveBrandingPackStateMachineTrigger.EnterKeyGetKey, RemoveBrandingPackSellingState.Offer)
+                .OnEntryFrom(WrapTriggerWithParameters(RemoveBrandingPackStateMachineTrigger.EnterKeyTyping), OnEnterKeyTyping);
 
-            _stateMachine.Configure(S.EnterKeyTypingFromDiscount)
-                .Ignore(T.EnterKeyGetFreeKey)
-                .PermitReentry(T.EnterKeyTyping)
-                .Permit(T.CloseClicked, S.Completed)
-                .Permit(T.EnterKeyAccept, S.EnterKeyAccept)
-                .Permit(T.EnterKeyGetKey, S.DiscountOffer)
-                .OnEntryFrom(Wrap(T.EnterKeyTyping), OnEnterKeyTyping);
+            _stateMachine.Configure(RemoveBrandingPackSellingState.EnterKeyTypingFromDiscount)
+                .Ignore(RemoveBrandingPackStateMachineTrigger.EnterKeyGetFreeKey)
+                .PermitReentry(RemoveBrandingPackStateMachineTrigger.EnterKeyTyping)
+                .Permit(RemoveBrandingPackStateMachineTrigger.CloseClicked, RemoveBrandingPackSellingState.Completed)
+                .Permit(RemoveBrandingPackStateMachineTrigger.EnterKeyAccept, RemoveBrandingPackSellingState.EnterKeyAccept)
+                .Permit(RemoveBrandingPackStateMachineTrigger.EnterKeyGetKey, RemoveBrandingPackSellingState.DiscountOffer)
+                .OnEntryFrom(WrapTriggerWithParameters(RemoveBrandingPackStateMachineTrigger.EnterKeyTyping), OnEnterKeyTyping);
 
-            _stateMachine.Configure(S.EnterKeyAccept)
-                .Permit(T.CloseClicked, S.Completed)
-                .Permit(T.SuccessDialogShow, S.SuccessDialog)
-                .OnEntryFrom(Wrap(T.EnterKeyAccept), OnEnterKeyAccept);
+            _stateMachine.Configure(RemoveBrandingPackSellingState.EnterKeyAccept)
+                .Permit(RemoveBrandingPackStateMachineTrigger.CloseClicked, RemoveBrandingPackSellingState.Completed)
+                .Permit(RemoveBrandingPackStateMachineTrigger.SuccessDialogShow, RemoveBrandingPackSellingState.SuccessDialog)
+                .OnEntryFrom(WrapTriggerWithParameters(RemoveBrandingPackStateMachineTrigger.EnterKeyAccept), OnEnterKeyAccept);
 
-            _stateMachine.Configure(S.EnterKeyInstalled)
-                .Permit(T.CloseClicked, S.Initial)
-                .OnEntryFrom(Wrap(T.EnterKeyInstalledShow), OnEnterKeyInstalledShow);
+            _stateMachine.Configure(RemoveBrandingPackSellingState.EnterKeyInstalled)
+                .Permit(RemoveBrandingPackStateMachineTrigger.CloseClicked, RemoveBrandingPackSellingState.Initial)
+                .OnEntryFrom(WrapTriggerWithParameters(RemoveBrandingPackStateMachineTrigger.EnterKeyInstalledShow), OnEnterKeyInstalledShow);
 
-            _stateMachine.Configure(S.SuccessDialog)
-                .Permit(T.CloseClicked, S.Completed)
-                .Permit(T.SuccessDialogOkClicked, S.Completed)
+            _stateMachine.Configure(RemoveBrandingPackSellingState.SuccessDialog)
+                .Permit(RemoveBrandingPackStateMachineTrigger.CloseClicked, RemoveBrandingPackSellingState.Completed)
+                .Permit(RemoveBrandingPackStateMachineTrigger.SuccessDialogOkClicked, RemoveBrandingPackSellingState.Completed)
                 .OnEntry(OnSuccessDialog);
 
-            _stateMachine.Configure(S.Completed)
-                .Permit(T.CompletedEventFired, S.Initial)
+            _stateMachine.Configure(RemoveBrandingPackSellingState.Completed)
+                .Permit(RemoveBrandingPackStateMachineTrigger.CompletedEventFired, RemoveBrandingPackSellingState.Initial)
                 .OnEntry(OnCompleted);
         }
 
@@ -170,7 +169,7 @@ namespace Monetization.Packs.RemoveBranding
             _wrapper.Execute(() =>
             {
                 Completed?.Invoke();
-                Fire(T.CompletedEventFired);
+                Fire(RemoveBrandingPackStateMachineTrigger.CompletedEventFired);
             });
         }
 
@@ -179,27 +178,27 @@ namespace Monetization.Packs.RemoveBranding
             _wrapper.Execute(() => SuccessDialog?.Invoke(this, EventArgs.Empty));
         }
 
-        public void Fire(T trigger, params object[] parameters)
+        public void Fire(RemoveBrandingPackStateMachineTrigger trigger, params object[] parameters)
         {
             try
             {
                 _triggersStack.Push(trigger);
-                _stateMachine.Fire<object>(Wrap(trigger), parameters);
+                _stateMachine.Fire<object>(WrapTriggerWithParameters(trigger), parameters);
             }
             catch (InvalidOperationException e)
             {
                 var bobTheBuilder = new StringBuilder();
                 bobTheBuilder.AppendLine(e.Message);
                 bobTheBuilder.AppendLine("Triggers stack:");
-                while (_triggersStack.TryPop(out T t))
+                while (_triggersStack.TryPop(out RemoveBrandingPackStateMachineTrigger t))
                     bobTheBuilder.AppendLine(t.ToString());
                 throw new InvalidOperationException(bobTheBuilder.ToString(), e);
             }
         }
 
-        private StateMachine<S, T>.TriggerWithParameters<object> Wrap(T trigger)
+        private StateMachine<RemoveBrandingPackSellingState, RemoveBrandingPackStateMachineTrigger>.TriggerWithParameters<object> WrapTriggerWithParameters(RemoveBrandingPackStateMachineTrigger trigger)
         {
-            return new StateMachine<S, T>.TriggerWithParameters<object>(trigger);
+            return new StateMachine<RemoveBrandingPackSellingState, RemoveBrandingPackStateMachineTrigger>.TriggerWithParameters<object>(trigger);
         }
 
         private void OnPayPalShoppingCartOpening(object param)
