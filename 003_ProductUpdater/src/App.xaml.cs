@@ -43,6 +43,7 @@ namespace ProductUpdater
         private NotificationDispatcher _dispatcher;
         private IAnalytics _analytics;
         private Settings _settings;
+        private Guid? _userId;
         private StreamWriter _stdOutWriter;
         private static Sentry.RavenClient _ravenClient;
 
@@ -216,7 +217,7 @@ namespace ProductUpdater
                             peep);
 
                     pushNotificationManager.Subscribe();
-                });
+                }).ContinueWith(task => peep.WriteLine(task.Exception.ToString()), TaskContinuationOptions.OnlyOnFaulted);
             }
 
             INotifierProvider provider = new NotifierProvider(_settings, viewModels, delayBetweenNotifications, new CurrentTimeProvider());
@@ -487,6 +488,10 @@ namespace ProductUpdater
 
         private Guid GetUserId()
         {
+            if (_userId.HasValue)
+            {
+                return _userId.Value;
+            }
             Regedit regedit = new Regedit(Hive.HKLM, @"Software\Dravoto");
             Guid userId;
 
@@ -494,6 +499,7 @@ namespace ProductUpdater
             {
                 Guid.TryParse(session.GetValue("GUID", Guid.NewGuid().ToString()), out userId);
             }
+            _userId = userId;
             return userId;
         }
 

@@ -41,6 +41,7 @@ namespace Monetization.Tests
         public bool IsInstalled { get; set; }
         public Action<object> OnShowDialog = vm => { };
         public IStripeShoppingCartViewModel Cart;
+        public FakeStripePayments PaidStripe;
 
         public FlowHost()
         {
@@ -98,6 +99,9 @@ namespace Monetization.Tests
         public IStripeShoppingCartViewModel CreateViewModel(IPaymentInfo paymentInfo, IPaymentInfo unlimitedPaymentInfo = null)
         {
             Log.Add("cart " + paymentInfo.Offer.Type + " " + unlimitedPaymentInfo?.Offer.Type);
+            if (PaidStripe != null)
+                return Cart = new StripeShoppingCartViewModel(this, null, PaidStripe, new Texts().GetTextProvider(paymentInfo.Offer), null, paymentInfo, null,
+                    GeoIpDataGetter.Instance, this, new FakeHost());
             return Cart = new StripeShoppingCartViewModelFactory(this, new Texts(), new Payments.Stripe.StripePayments(), new Payments.Stripe.StripeLegalDocumentsOpener("about:blank"), this, new FakeHost())
                 .CreateViewModel(paymentInfo, unlimitedPaymentInfo);
         }

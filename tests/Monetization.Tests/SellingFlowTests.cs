@@ -117,6 +117,28 @@ namespace Monetization.Tests
             Assert.Equal(SuperSpeedPackSellingState.EnterKeyFromDiscount, wizard.State);
         }
 
+        [Fact]
+        public async System.Threading.Tasks.Task SuperSpeed_DiscountCardPaymentSucceeds_ReportsDiscountSuccessThenDiscountKeyEntry()
+        {
+            _h.DiscountApplies = true;
+            _h.PaidStripe = new FakeStripePayments(StripeOperationStatus.Succeed);
+            var wizard = (SuperSpeedPackSellingWizard)SuperSpeed().CreateInstance();
+            wizard.Start();
+            Close();
+            _h.Panel<DiscountOfferViewModel>().PayWithCardCommand.Execute(null);
+            var cart = (StripeShoppingCartViewModel)_h.Cart;
+            cart.CardNumber = cart.Month = cart.Year = cart.CVC = "1";
+            cart.Email = "a@b";
+            try
+            {
+                cart.PayWithStripeCommand.Execute(null);
+                for (var i = 0; i < 100 && wizard.State != SuperSpeedPackSellingState.EnterKeyFromDiscount; i++) await System.Threading.Tasks.Task.Delay(100);
+                Assert.Equal("Giraffe Super Speed", _h.Events.OfType<Analytics.Events.ShoppingCartEvents.SuccessfulPayment>().Single().Category);
+                Assert.Equal(SuperSpeedPackSellingState.EnterKeyFromDiscount, wizard.State);
+            }
+            finally { Properties.Settings.Default.Offers.Remove(Products.SuperSpeed.ToString()); }
+        }
+
         [Theory]
         [InlineData(true, "inapp")]
         [InlineData(false, "fastspring")]
