@@ -29,8 +29,8 @@ namespace Analytics.Media {
         {
             switch (@event)
             {
-                case MediaInfoEvent transcodingTimeEvent:
-                    SendMediaInfo(transcodingTimeEvent);
+                case MediaInfoEvent mediaInfoEvent:
+                    SendMediaInfo(mediaInfoEvent);
                     break;
                 default:
                     return false;
@@ -40,14 +40,12 @@ namespace Analytics.Media {
 
         private void SendMediaInfo(IEvent @event)
         {
-            if (@event is MediaInfoEvent)
+            if (@event is MediaInfoEvent ev)
             {
-                var ev = (MediaInfoEvent)@event;
-
                 MediaInfoData mediaInfoData = new MediaInfoData(_userId, _sessionId, ev.FileId, _application, 1, "video", ev.MediaInfo);
-                var stringContent = new ByteArrayContent(
+                var content = new ByteArrayContent(
                     Encoding.UTF8.GetBytes(JsonConvert.SerializeObject(mediaInfoData)));
-                _httpClient.PostAsync(_analyticEndpoint.AbsoluteUri, stringContent).ContinueWith(task =>
+                _httpClient.PostAsync(_analyticEndpoint.AbsoluteUri, content).ContinueWith(task =>
                 {
                     var hasErrors = task.IsFaulted;
                 });

@@ -17,33 +17,33 @@ namespace Analytics.Media
         {
             try
             {
-                using (MediaInfo.DotNetWrapper.MediaInfo MI0 = new MediaInfo.DotNetWrapper.MediaInfo())
+                using (MediaInfo.DotNetWrapper.MediaInfo mediaInfo = new MediaInfo.DotNetWrapper.MediaInfo())
                 {
-                    MI0.Open(filename);
-                    MI0.Option("Complete", "1"); 	// may take extra 1-3 seconds but gives frame count
+                    mediaInfo.Open(filename);
+                    mediaInfo.Option("Complete", "1"); 	// may take extra 1-3 seconds but gives frame count
                     // collect GENERAL
                     Dictionary<String, Object> dictGen = new Dictionary<String, Object>();
                     foreach (String fi in GeneralFields)
                     {
-                        MI0.Option("Inform", String.Format("General;%{0}%", fi));
-                        dictGen.Add(fi, MI0.Inform());
+                        mediaInfo.Option("Inform", String.Format("General;%{0}%", fi));
+                        dictGen.Add(fi, mediaInfo.Inform());
                     }
-                    FileInfo fiInfo = new FileInfo(filename);
-                    dictGen.Add("LastWriteTimeUtc", fiInfo.LastWriteTimeUtc);
-                    dictGen.Add("CreationTimeUtc", fiInfo.CreationTimeUtc);
+                    FileInfo fileInfo = new FileInfo(filename);
+                    dictGen.Add("LastWriteTimeUtc", fileInfo.LastWriteTimeUtc);
+                    dictGen.Add("CreationTimeUtc", fileInfo.CreationTimeUtc);
                     // collect VIDEO
                     Dictionary<String, Object> dictVideo = new Dictionary<String, Object>();
                     foreach (String fi in VideoFields)
                     {
-                        MI0.Option("Inform", String.Format("Video;%{0}%", fi));
-                        dictVideo.Add(fi, MI0.Inform());
+                        mediaInfo.Option("Inform", String.Format("Video;%{0}%", fi));
+                        dictVideo.Add(fi, mediaInfo.Inform());
                     }
                     //collect AUDIO
                     Dictionary<String, Object> dictAudio = new Dictionary<String, Object>();
                     foreach (String fi in AudioFields)
                     {
-                        MI0.Option("Inform", String.Format("Audio;%{0}%", fi));
-                        dictAudio.Add(fi, MI0.Inform());
+                        mediaInfo.Option("Inform", String.Format("Audio;%{0}%", fi));
+                        dictAudio.Add(fi, mediaInfo.Inform());
                     }
                     return Tuple.Create(dictGen, dictVideo, dictAudio);
                 }

@@ -10,8 +10,8 @@ namespace Analytics.RealtimeDiagnostics
 {
     public class RealtimeDiagnosticsSender : IAnalyticsSender
     {
-        private readonly Uri _stagingApiEndpoit = new Uri("http://staging-analytics.example/api/v1.0/diagnostics/");
-        private readonly Uri _productionApiEndpoit = new Uri("https://analytics.example/api/v1.0/diagnostics/");
+        private readonly Uri _stagingApiEndpoint = new Uri("http://staging-analytics.example/api/v1.0/diagnostics/");
+        private readonly Uri _productionApiEndpoint = new Uri("https://analytics.example/api/v1.0/diagnostics/");
         private readonly HttpClient _httpClient;
         private readonly string _country;
         private readonly Uri _baseAddress;
@@ -54,8 +54,8 @@ namespace Analytics.RealtimeDiagnostics
             var currentEnvironment = environmentProvider.GetEnvironment();
 
             return currentEnvironment != ApplicationEnvironment.Staging
-                ? _productionApiEndpoit
-                : _stagingApiEndpoit;
+                ? _productionApiEndpoint
+                : _stagingApiEndpoint;
         }
 
     }

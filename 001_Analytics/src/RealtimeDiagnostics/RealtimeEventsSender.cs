@@ -12,8 +12,8 @@ namespace Analytics.RealtimeDiagnostics
 {
     public class RealtimeEventsSender : IAnalyticsSender
     {
-        private readonly Uri _stagingApiEndpoit = new Uri("http://staging-analytics.example/api/v1.0/RealTimeEvents/");
-        private readonly Uri _productionApiEndpoit = new Uri("https://analytics.example/api/v1.0/RealTimeEvents/");
+        private readonly Uri _stagingApiEndpoint = new Uri("http://staging-analytics.example/api/v1.0/RealTimeEvents/");
+        private readonly Uri _productionApiEndpoint = new Uri("https://analytics.example/api/v1.0/RealTimeEvents/");
         private readonly HttpClient _httpClient;
         private readonly string _country;
         private readonly string _userId;
@@ -101,8 +101,8 @@ namespace Analytics.RealtimeDiagnostics
             var currentEnvironment = environmentProvider.GetEnvironment();
 
             return currentEnvironment != ApplicationEnvironment.Staging
-                ? _productionApiEndpoit
-                : _stagingApiEndpoit;
+                ? _productionApiEndpoint
+                : _stagingApiEndpoint;
         }
     }
 

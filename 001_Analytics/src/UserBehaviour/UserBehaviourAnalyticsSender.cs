@@ -18,10 +18,10 @@ namespace Analytics.UserBehaviour
 
         private bool _sentCrash;
 
-        public UserBehaviourAnalyticsSender(AccumulativeHttpSender accumulativeAccumulativeHttpSender,
+        public UserBehaviourAnalyticsSender(AccumulativeHttpSender accumulativeHttpSender,
             string userId, string sessionId, string userCountry, string applicationName, IElapsedTimer elapsedTimer)
         {
-            _accumulativeHttpSender = accumulativeAccumulativeHttpSender;
+            _accumulativeHttpSender = accumulativeHttpSender;
             _userId = userId;
             _sessionId = sessionId;
             _userCountry = userCountry;
