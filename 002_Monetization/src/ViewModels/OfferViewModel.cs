@@ -75,7 +75,7 @@ namespace Monetization.ViewModels
                 PaymentButtonCountsVariant = PaymentButtonCountsVariants.OneButton;
         }
 
-        public Model.PaymentButtonCountsVariants PaymentButtonCountsVariant { get; } = Model.PaymentButtonCountsVariants.TwoButtons;
+        public PaymentButtonCountsVariants PaymentButtonCountsVariant { get; } = PaymentButtonCountsVariants.TwoButtons;
 
 
         public ICommand PayPalCommand

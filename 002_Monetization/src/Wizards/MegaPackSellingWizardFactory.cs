@@ -103,7 +103,7 @@ namespace Monetization.Wizards
         public IMegaPackSellingWizard CreateInstance(MegaPackPurchaseFormSource purchaseFormSource)
         {
             var megaPackTextProvidersFactory = new MegaPackTextProvidersFactory();
-            IPackFormsTextProvider polygonTextProvider = megaPackTextProvidersFactory.CreatePackFormsTextProvider();
+            IPackFormsTextProvider packFormsTextProvider = megaPackTextProvidersFactory.CreatePackFormsTextProvider();
 #pragma warning disable 618
             // CreatePackFeaturesTextProvider is marked obsolete; warning 618 is suppressed for
             // this call only.
@@ -130,7 +130,7 @@ namespace Monetization.Wizards
             var packSaleUiService = new PackSaleUiService(
                 new PackViewModelsFactory(
                     this.keyValidationTextProvider,
-                    polygonTextProvider,
+                    packFormsTextProvider,
                     packFeaturesTextProvider,
                     this.offerDesignProvider,
                     DiscountOfferViewModelFactory.GetStub(),

@@ -198,12 +198,12 @@ namespace Monetization.Packs.GoldPackWithStripe
             }
             catch (InvalidOperationException e)
             {
-                var bobTheBuilder = new StringBuilder();
-                bobTheBuilder.AppendLine(e.Message);
-                bobTheBuilder.AppendLine("Triggers stack:");
+                var messageBuilder = new StringBuilder();
+                messageBuilder.AppendLine(e.Message);
+                messageBuilder.AppendLine("Triggers stack:");
                 while (_triggersStack.TryPop(out GoldPackStateMachineTrigger t))
-                    bobTheBuilder.AppendLine(t.ToString());
-                throw new InvalidOperationException(bobTheBuilder.ToString(), e);
+                    messageBuilder.AppendLine(t.ToString());
+                throw new InvalidOperationException(messageBuilder.ToString(), e);
             }
         }
 

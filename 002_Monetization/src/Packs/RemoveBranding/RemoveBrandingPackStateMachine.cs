@@ -187,12 +187,12 @@ namespace Monetization.Packs.RemoveBranding
             }
             catch (InvalidOperationException e)
             {
-                var bobTheBuilder = new StringBuilder();
-                bobTheBuilder.AppendLine(e.Message);
-                bobTheBuilder.AppendLine("Triggers stack:");
+                var messageBuilder = new StringBuilder();
+                messageBuilder.AppendLine(e.Message);
+                messageBuilder.AppendLine("Triggers stack:");
                 while (_triggersStack.TryPop(out RemoveBrandingPackStateMachineTrigger t))
-                    bobTheBuilder.AppendLine(t.ToString());
-                throw new InvalidOperationException(bobTheBuilder.ToString(), e);
+                    messageBuilder.AppendLine(t.ToString());
+                throw new InvalidOperationException(messageBuilder.ToString(), e);
             }
         }
 

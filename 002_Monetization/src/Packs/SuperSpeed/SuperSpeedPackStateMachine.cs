@@ -305,15 +305,15 @@ namespace Monetization.Packs.SuperSpeed
                 // Stateless throws InvalidOperationException when the current state does not
                 // permit the trigger. An entry handler that throws this type also lands here, and
                 // the original stays as the inner exception.
-                var bobTheBuilder = new StringBuilder();
-                bobTheBuilder.AppendLine(e.Message);
-                bobTheBuilder.AppendLine("Triggers stack:");
+                var messageBuilder = new StringBuilder();
+                messageBuilder.AppendLine(e.Message);
+                messageBuilder.AppendLine("Triggers stack:");
                 // Popping runs newest first, so the message lists the triggers from the most
                 // recent back. It also empties the history, so a later failure reports only the
                 // triggers fired after this one.
                 while (_triggersStack.TryPop(out SuperSpeedPackStateMachineTrigger t))
-                    bobTheBuilder.AppendLine(t.ToString());
-                throw new InvalidOperationException(bobTheBuilder.ToString(), e);
+                    messageBuilder.AppendLine(t.ToString());
+                throw new InvalidOperationException(messageBuilder.ToString(), e);
             }
         }
 

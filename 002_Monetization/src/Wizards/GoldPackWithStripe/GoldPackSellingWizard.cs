@@ -152,8 +152,8 @@ namespace Monetization.Wizards.GoldPackWithStripe
 				&& SplitTests.GetSplitTestGroupFor<PayPalOnlyUnlimitedSplitTest>() == PayPalOnlyUnlimitedSplitTest.Groups.Enabled
 				&& paymentInfo.Offer.Type != OfferType.Unlimited)
 			{
-				IOffer offerAfandonCart = PackSaleUiService.ContainerViewModel.OfferViewModel.Offers.FirstOrDefault(o => o.Type == OfferType.Unlimited);
-				paymentInfo = new PaymentInfo(Guid.NewGuid(), offerAfandonCart);
+				IOffer unlimitedOffer = PackSaleUiService.ContainerViewModel.OfferViewModel.Offers.FirstOrDefault(o => o.Type == OfferType.Unlimited);
+				paymentInfo = new PaymentInfo(Guid.NewGuid(), unlimitedOffer);
 			}
 			_payPalPaymentSystem.Pay(paymentInfo);
 			SendAnalyticsOnPaypalButtonClicked(offerAcceptedEventArgs);
@@ -177,8 +177,8 @@ namespace Monetization.Wizards.GoldPackWithStripe
 				&& SplitTests.GetSplitTestGroupFor<PayPalOnlyUnlimitedSplitTest>() == PayPalOnlyUnlimitedSplitTest.Groups.Enabled
 				&& paymentInfo.Offer.Type != OfferType.Unlimited)
 			{
-				IOffer offerAfandonCart = PackSaleUiService.ContainerViewModel.OfferViewModel.Offers.FirstOrDefault(o => o.Type == OfferType.Unlimited);
-				var payPalInfo = new PaymentInfo(Guid.NewGuid(), offerAfandonCart);
+				IOffer unlimitedOffer = PackSaleUiService.ContainerViewModel.OfferViewModel.Offers.FirstOrDefault(o => o.Type == OfferType.Unlimited);
+				var payPalInfo = new PaymentInfo(Guid.NewGuid(), unlimitedOffer);
 				// The cart gets the chosen offer for card payment and a separate Unlimited
 				// PaymentInfo for its PayPal tab. Outside the test, no PayPal info is passed.
 				_stripeShoppingCartViewModel = _stripeShoppingCartViewModelFactory.CreateViewModel(paymentInfo, payPalInfo);
@@ -579,10 +579,10 @@ namespace Monetization.Wizards.GoldPackWithStripe
 
 		private void StripeShoppingCartPaymentProcessSuccessful(object sender, SuccessfulPaymentEventArgs e)
 		{
-			SuccessfulPayment eventToBeSend = State == GoldPackSellingState.StripeShoppingCartFromDiscount
+			SuccessfulPayment eventToBeSent = State == GoldPackSellingState.StripeShoppingCartFromDiscount
 				? new SuccessfulPayment("Giraffe Gold Pack", "Stripe", e.PaymentInfo.Offer.Type.ToString())
 				: new SuccessfulPayment("Gold Pack", "Stripe", e.PaymentInfo.Offer.Type.ToString());
-			_analytics.HandleEvent(eventToBeSend);
+			_analytics.HandleEvent(eventToBeSent);
 		}
 
 		private void PayPalTabOpened(object sender, PayPalOpenedEventArgs e)

@@ -331,7 +331,7 @@ namespace Monetization.Wizards.RemoveBranding
 		private void SendShowOfferEvent(string packName)
 		{
 			_analytics.HandleEvent(new ShowPackOfferEvent("Remove Branding"));
-			IEvent source = null;
+			IEvent showWizardEvent = null;
 			// Each entry point stores its sales-pipeline value on the shared parameter builder and
 			// picks a wizard-shown event. Conversion, after-conversion and player sources reuse
 			// the menu event class. The popup notification reuses the output-properties event
@@ -339,31 +339,31 @@ namespace Monetization.Wizards.RemoveBranding
 			switch (_purchaseFormSource)
 			{
 				case RemoveBrandingPackPurchaseFormSource.FromConversion:
-					source = new RemoveBrandingPackShowWizardFromMenuEvent(_wizardSessionId);
+					showWizardEvent = new RemoveBrandingPackShowWizardFromMenuEvent(_wizardSessionId);
                     _paymentParametersBuilder.SetAdditionalParameter("fvc_remove_branding_sales_pipeline", "from_conversion");
 					break;
 				case RemoveBrandingPackPurchaseFormSource.FromMenu:
-					source = new RemoveBrandingPackShowWizardFromMenuEvent(_wizardSessionId);
+					showWizardEvent = new RemoveBrandingPackShowWizardFromMenuEvent(_wizardSessionId);
                     _paymentParametersBuilder.SetAdditionalParameter("fvc_remove_branding_sales_pipeline", "from_help_menu");
 					break;
 				case RemoveBrandingPackPurchaseFormSource.FromOutputProperties:
 			        _paymentParametersBuilder.SetAdditionalParameter("fvc_remove_branding_sales_pipeline", "from_format_properities");
-					source = new RemoveBrandingPackShowWizardFromOutputProperties(_wizardSessionId);
+					showWizardEvent = new RemoveBrandingPackShowWizardFromOutputProperties(_wizardSessionId);
 					break;
                 case RemoveBrandingPackPurchaseFormSource.FromPopupNotification:
-					source = new RemoveBrandingPackShowWizardFromOutputProperties(_wizardSessionId);
+					showWizardEvent = new RemoveBrandingPackShowWizardFromOutputProperties(_wizardSessionId);
 			        _paymentParametersBuilder.SetAdditionalParameter("fvc_remove_branding_sales_pipeline", "from_notification_popup");
 					break;
 			    case RemoveBrandingPackPurchaseFormSource.FromAfterConversionPopup:
-			        source = new RemoveBrandingPackShowWizardFromMenuEvent(_wizardSessionId);
+			        showWizardEvent = new RemoveBrandingPackShowWizardFromMenuEvent(_wizardSessionId);
 			        _paymentParametersBuilder.SetAdditionalParameter("fvc_remove_branding_sales_pipeline", "from_banner_after_conversion");
 			        break;
 			    case RemoveBrandingPackPurchaseFormSource.FromPlayerAfterConversion:
-			        source = new RemoveBrandingPackShowWizardFromMenuEvent(_wizardSessionId);
+			        showWizardEvent = new RemoveBrandingPackShowWizardFromMenuEvent(_wizardSessionId);
 			        _paymentParametersBuilder.SetAdditionalParameter("fvc_remove_branding_sales_pipeline", "from_editor");
 			        break;
 			}
-			_analytics.HandleEvent(source);
+			_analytics.HandleEvent(showWizardEvent);
 			_analytics.HandleEvent(new RemoveBrandingPackShowPurchaseFormEvent(_wizardSessionId));
 			_offerAnalyticsSender.SendShowOfferEvent(packName);
 		}
