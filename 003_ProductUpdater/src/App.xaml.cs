@@ -52,7 +52,7 @@ namespace ProductUpdater
             Configuration.Add(new FreeFvdConfigToggle(false));
             Configuration.Add(new FreeFvdForWebDownloaderConfigToggle(false));
             Configuration.Add(new GrowthTeamConfigToggle(false));
-            Configuration.Add<SendCrashesConfigToggle>(new SendCrashesConfigToggle(true));
+            Configuration.Add(new SendCrashesConfigToggle(true));
         }
 
         private static bool IsDotNet45OrHigherInstalled()
@@ -114,17 +114,17 @@ namespace ProductUpdater
 
             if (arguments.ArgumentDictionary.ContainsKey(DelayParameter))
             {
-                object rawFistNotificationDelayInSeconds = arguments[DelayParameter];
-                int fistNotificationDelayInSeconds;
-                if (rawFistNotificationDelayInSeconds == null ||
-                     !int.TryParse(rawFistNotificationDelayInSeconds.ToString(), out fistNotificationDelayInSeconds))
+                object rawFirstNotificationDelayInSeconds = arguments[DelayParameter];
+                int firstNotificationDelayInSeconds;
+                if (rawFirstNotificationDelayInSeconds == null ||
+                     !int.TryParse(rawFirstNotificationDelayInSeconds.ToString(), out firstNotificationDelayInSeconds))
                 {
-                    Console.WriteLine(string.Format("invalid {0} value: {1}", DelayParameter, rawFistNotificationDelayInSeconds));
+                    Console.WriteLine(string.Format("invalid {0} value: {1}", DelayParameter, rawFirstNotificationDelayInSeconds));
                     Current.Shutdown(1);
                     return;
                 }
 
-                firstNotificationDelay = TimeSpan.FromSeconds(fistNotificationDelayInSeconds);
+                firstNotificationDelay = TimeSpan.FromSeconds(firstNotificationDelayInSeconds);
             }
 
             if (arguments.ArgumentDictionary.ContainsKey("UnsubscribeOfferDelay"))
@@ -163,7 +163,7 @@ namespace ProductUpdater
             _settings = new Settings(GetSettingsJson());
             ShowState(peep, _settings, "");
 
-            foreach (DravotoApplication application in applicationProvider.InstalledApplicatons)
+            foreach (DravotoApplication application in applicationProvider.InstalledApplications)
             {
                 if (IsInappropriateConfiguration(application.AppType)) continue;
 
@@ -176,7 +176,7 @@ namespace ProductUpdater
             peep.WriteLine(string.Empty);
 
             // используем MEGA вместо Super для отображения в трее
-            DravotoApplication dravotoVideoConverter = applicationProvider.InstalledApplicatons
+            DravotoApplication dravotoVideoConverter = applicationProvider.InstalledApplications
                 .FirstOrDefault(app=> app.AppType == AppType.DravotoVideoConverter);
 
             if (dravotoVideoConverter != null)
@@ -252,7 +252,7 @@ namespace ProductUpdater
                 Country = GeoIpDataGetter.Instance.CurrentCountry
             };
             
-            DravotoApplication targetApp = applicationProvider.InstalledApplicatons
+            DravotoApplication targetApp = applicationProvider.InstalledApplications
                 .FirstOrDefault(app =>
                 {
                     AppType[] applicationsWithSubscriptions =
@@ -284,7 +284,7 @@ namespace ProductUpdater
             AggregatedLastKeyActivationInfoProvider aggregatedLastKeyActivationInfoProvider =
                 new AggregatedLastKeyActivationInfoProvider(new [] { lastFvcKeyActivationTimeProvider, lastFvdKeyActivationTimeProvider });
 
-            var unsubscibeOffer = new UnsubscribeOffer(new UnsubscribeOfferViewFactory(),
+            var unsubscribeOffer = new UnsubscribeOffer(new UnsubscribeOfferViewFactory(),
                                                           periodicSubscriptionsStateLoader,
                                                           new OfferCurrencyProvider(GeoIpDataGetter.Instance.CurrentCountry),
                                                           kiosk,
@@ -298,7 +298,7 @@ namespace ProductUpdater
                                                           unsubscribeOfferDelay,
                                                           peep);
 
-            unsubscibeOffer.Run();
+            unsubscribeOffer.Run();
         }
 
         private string MakeSiteIdRequests(string url, int tryCount, TimeSpan timeSpan)
@@ -361,7 +361,7 @@ namespace ProductUpdater
             {
                 googleAnalyticsSender.Send(new SiteIdMappedEvent(false));
 
-                peephole.WriteLine($"Fail. Use GUID from HKLM instead: {userId}"); ;
+                peephole.WriteLine($"Fail. Use GUID from HKLM instead: {userId}");
                 return userId;
             }
         }
@@ -505,8 +505,8 @@ namespace ProductUpdater
 
         private static TimeSpan CalculateDelayBetweenNotifications(int notifiersCount, [NotNull] Settings settings)
         {
-            TimeSpan cycleDuaration = TimeSpan.FromHours(settings.RealUpdateTray.CycleIntervalInHours).Add(TimeSpan.FromTicks(1));
-            return TimeSpan.FromTicks(cycleDuaration.Ticks/Math.Max(notifiersCount, 1));
+            TimeSpan cycleDuration = TimeSpan.FromHours(settings.RealUpdateTray.CycleIntervalInHours).Add(TimeSpan.FromTicks(1));
+            return TimeSpan.FromTicks(cycleDuration.Ticks/Math.Max(notifiersCount, 1));
         }
 
         private string GetSettingsJson()
@@ -519,20 +519,15 @@ namespace ProductUpdater
 
         private string GetSettingsUrl()
         {
-            string url = string.Format(RemoteSettingsUrlTemplate, GetProductUpdaterVersionString());
-            return url;
+            return string.Format(RemoteSettingsUrlTemplate, GetProductUpdaterVersionString());
         }
 
         private static string GetProductUpdaterVersionString()
         {
-
-            var assembly = Assembly.GetEntryAssembly();
-            var assemblyName = assembly.GetName();
-            var version = assemblyName.Version;
-            return version.ToString(3);
+            return Assembly.GetEntryAssembly().GetName().Version.ToString(3);
         }
 
-        private void ShowState(Peephole pepPeephole, object target, string prefix)
+        private void ShowState(Peephole peephole, object target, string prefix)
         {
             prefix = prefix ?? "";
             target.GetType().GetProperties().ForEach(t =>
@@ -540,12 +535,12 @@ namespace ProductUpdater
                 var v = t.GetValue(target, null);
                 if (v != null && v.GetType().IsClass)
                 {
-                    pepPeephole.WriteLine($"{prefix}{t.Name}:");
-                    ShowState(pepPeephole, v, $"{prefix}\t");
+                    peephole.WriteLine($"{prefix}{t.Name}:");
+                    ShowState(peephole, v, $"{prefix}\t");
                 }
                 else
                 {
-                    pepPeephole.WriteLine($"{prefix}{t.Name}:{v}");
+                    peephole.WriteLine($"{prefix}{t.Name}:{v}");
                 }
             });
         }

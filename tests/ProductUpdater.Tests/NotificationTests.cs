@@ -38,7 +38,7 @@ namespace ProductUpdater.Tests
             var handler = new ReplyingHandler(ReplyingHandler.Reply("{\"Version\": \"1.2.0\", \"Url\": \"https://x.test/setup.exe\"}"));
             var provider = new InstalledApplicationProvider(new Production(), new CustomHttpClient(handler), _root);
 
-            DravotoApplication application = provider.InstalledApplicatons.Single();
+            DravotoApplication application = provider.InstalledApplications.Single();
             Assert.Equal(AppType.DravotoVideoConverter, application.AppType);
             Assert.Equal(new DateTime(2025, 3, 1, 10, 0, 0), application.InstallationTimestamp);
             Assert.Equal("https://update.vendor.example/versions/DravotoVideoConverter.json", handler.Requests.Single().RequestUri.ToString());

@@ -29,7 +29,7 @@ namespace ProductUpdater.Services
             _rootPath = rootPath;
         }
 
-        public IEnumerable<DravotoApplication> InstalledApplicatons => _applications ?? (_applications = Load());
+        public IEnumerable<DravotoApplication> InstalledApplications => _applications ?? (_applications = Load());
 
         private List<DravotoApplication> Load()
         {
